@@ -102,7 +102,7 @@ namespace BmsApplication
                         if (ProtocolTxRx.isRxing && ProtocolTxRx.checkProtocol() == 0)
                         {
                             ProtocolTxRx.rxTsBak = DateTime.UtcNow.ToFileTimeUtc();
-                            SerialPortModel.dataReceivedLen = 0;
+                            SerialModel.dataReceivedLen = 0;
                             ProtocolTxRx.parseOk = true;
                             ProtocolTxRx.isRxing = false;
                             ProtocolTxRx.BufferClear();
@@ -124,14 +124,14 @@ namespace BmsApplication
                         if (timeInterval >= 3100000 )
                         {
                             ProtocolTxRx.rxTsBak = DateTime.UtcNow.ToFileTimeUtc();
-                            if (SerialPortModel.dataReceivedLen != 0)
+                            if (SerialModel.dataReceivedLen != 0)
                             {
                                 if(ProtocolTxRx.checkProtocol() == 0)
                                 {
                                     ProtocolTxRx.parseOk = true;
                                     ProtocolTxRx.BufferClear();
                                 }
-                                SerialPortModel.dataReceivedLen = 0;
+                                SerialModel.dataReceivedLen = 0;
                                 logger.Info("BroadCast data to web");
                             }
                             ProtocolTxRx.BufferClear();

@@ -37,7 +37,7 @@ namespace BmsApplication.Service
             return _serialService;
         }
 
-        private SerialPortModel serialPortModel = SerialPortModel.GetInstance();
+        private SerialModel serialPortModel = SerialModel.GetInstance();
         
         public SerialService()
         {

@@ -84,7 +84,7 @@ namespace BmsApplication.Service.Serial
             logger.Info("CrcL: 0x" + crc[1].ToString("x02") + "   CrcH: 0x" + crc[0].ToString("x02"));
 
             var enqueframe = buf.ToArray();
-            Model.SerialPortModel.GetInstance().Send(enqueframe, 0, enqueframe.Length);
+            Model.SerialModel.GetInstance().Send(enqueframe, 0, enqueframe.Length);
 
             return 0;
         }

@@ -1,0 +1,4 @@
+namespace BmsApplication.Common
+{
+    // Imported by the services; holds no types of its own.
+}

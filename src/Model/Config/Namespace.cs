@@ -1,0 +1,4 @@
+namespace BmsApplication.Model.Config
+{
+    // Imported by the services; holds no types of its own.
+}

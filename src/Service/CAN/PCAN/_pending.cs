@@ -1,0 +1,3 @@
+namespace BmsApplication.Service.CAN.PCAN { public enum TPCANDevice : byte { } public enum TPCANMessageType : byte { } }
+namespace BmsApplication.Service.Protocol.NMEA { }
+namespace BmsApplication.Service.Protocol.Modbus { }

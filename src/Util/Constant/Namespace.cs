@@ -1,0 +1,4 @@
+namespace BmsApplication.Util.Constant
+{
+    // Imported by the services; holds no types of its own.
+}
