@@ -189,6 +189,50 @@ namespace BmsApplication.Model.UpGrade
             Error
         };
 
+        /// <summary>
+        /// Bits of Param.UpdateStatus in the CAN upgrade, the same bits as the serial one: 1 reset
+        /// answered, 0x200 pack refused, 0x400 waiting for the BMS, 0x1000 pack accepted.
+        /// </summary>
+        public static class UpDateStatus_Enum
+        {
+            public static class Blank { public const ulong Value = 0x0; }
+            public static class ShakeHand { public const ulong Value = 0x1; }
+            public static class AckErr { public const ulong Value = 0x200; }
+            public static class BMSDateOverOk { public const ulong Value = 0x400; }
+            public static class FrameNo { public const ulong Value = 0x1000; }
+        }
+
+        /// <summary>
+        /// BtnStatus.CurStatus values of the CAN upgrade; CanUpGrade is the 1 startUpLoad_btn_Click
+        /// sets, numbered as BtnStatus Start, Finished, NotConnect.
+        /// </summary>
+        public static class DeviceUpGrade_Enum
+        {
+            public static class CanUpGrade { public const ulong Value = 0x1; }
+            public static class CheckSucceed { public const ulong Value = 0x2; }
+            public static class BlankBlock { public const ulong Value = 0x3; }
+        }
+
+        /// <summary>
+        /// Result codes the BMS puts in its size, data and end replies.
+        /// </summary>
+        public enum Info2Msg
+        {
+            EOK = 0x00,
+            ESIZE = 0x01,
+            ETIMEOUT = 0x02,
+            ECRC = 0x03,
+            EFULL = 0x04
+        };
+
+        /// <summary>
+        /// CID2 of the progress messages to the page, the 2 of the serial transfer.
+        /// </summary>
+        public static class WsRecResult
+        {
+            public const byte Next = 0x02;
+        }
+
         // Button Status
         public static class BtnStatus
         {

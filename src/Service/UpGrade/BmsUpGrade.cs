@@ -316,9 +316,9 @@ namespace BmsApplication.Service.UpGrade
             }
 
             UpGradeModel.Param.UpdateCount = 0;
-            // This thread only waits; other code advances UpdateCount. For a 2500-byte file the
-            // limit is 2500 / 200 = 12, so the loop ends when the count reaches 13.
-            while (FileOpt.publicParams.UpdateCount <= (FileOpt.publicParams.FileLength / 200))
+            // This thread only waits; the reply handlers advance UpdateCount, and set it to
+            // TotalPack when the BMS confirms the end.
+            while (UpGradeModel.Param.UpdateCount < FileOpt.publicParams.TotalPack)
             {
                 Thread.Sleep(500); // 延时500ms
             }
@@ -337,7 +337,7 @@ namespace BmsApplication.Service.UpGrade
             UpGradeModel.Param.UpdateCount = 0;
             // Unlike the serial thread, each pass here drives one CAN transfer step itself, every
             // 100 ms.
-            while (FileOpt.publicParams.UpdateCount <= (FileOpt.publicParams.FileLength / 200))
+            while (UpGradeModel.Param.UpdateCount < FileOpt.publicParams.TotalPack)
             {
                 CanUpGradeProcessService.Update();// can传输
                 Thread.Sleep(100);

@@ -423,7 +423,7 @@ namespace BmsApplication.Service.CAN.GCAN
             BmsSendBuf[0] = SubPack;
             int offset = 0;
             // Announces the packet number before its sub-frames.
-            DeviceUpGradeService.PcSentBinDataFunc(UpGradeModel.BinDataCmd_Enum.PackNo, UpGradeModel.Param.UpdateCount + 1, new byte[5], 8);
+            DeviceUpGradeService.PcSentBinDataFunc(UpGradeModel.BinDataCmd_Enum.PackNo, UpGradeModel.Param.UpdateCount + 1, new byte[5], 8, null);
             for (; SubPack < UpGradeModel.Param.SubPack + 1; SubPack++)
             {
                 BmsSendBuf[0] = SubPack;
@@ -442,7 +442,7 @@ namespace BmsApplication.Service.CAN.GCAN
                     }
                 }
                 Thread.Sleep(FileOpt.publicParams.DelayEachFrame);
-                DeviceUpGradeService.PcSentBinDataFunc(UpGradeModel.BinDataCmd_Enum.FrameNo, SubPack, BmsSendBuf, 8);
+                DeviceUpGradeService.PcSentBinDataFunc(UpGradeModel.BinDataCmd_Enum.FrameNo, SubPack, BmsSendBuf, 8, null);
             }
             // The CRC covers EachFrameLength bytes of the whole packet, not the padded sub-frames.
             var crc = ModbusService.ModbusCrc8Array(FileOpt.publicParams.BinData[frameNo - 1].ToArray(), UpGradeModel.Param.EachFrameLength);

@@ -1,3 +1,2 @@
 namespace BmsApplication.Service.CAN.PCAN { public enum TPCANDevice : byte { } public enum TPCANMessageType : byte { } }
 namespace BmsApplication.Service.Protocol.NMEA { }
-namespace BmsApplication.Service.Protocol.Modbus { }
