@@ -125,6 +125,11 @@ namespace BmsApplication.Service
                         }
                         return 0;
                     }
+                    // Not 1363: NMEA and ISDN replies are told apart by their head.
+                    if (data1363 == null && WhichProtocol(tmpResult))
+                    {
+                        return 0;
+                    }
                 }
             }
             catch (Exception e)

@@ -365,7 +365,7 @@ namespace BmsApplication.Service
                             break;
                         case 0x44:
                             var p44 = JsonConvert.DeserializeObject<Protocol44Model.RootObject>(data);
-                            Bms43Service.GetDeviceSwitchInputStatus(p44.Protocol, p44.VER, p44.ADR, p44.CID1, p44.CID2);
+                            Bms44Service.GetWarningStatus(p44.Protocol, p44.VER, p44.ADR, p44.CID1, p44.CID2, p44.commandInfo.commandGroup);
                             break;
                         case 0x45:
                             var p45 = JsonConvert.DeserializeObject<Protocol45Model.RootObject>(data);

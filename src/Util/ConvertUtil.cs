@@ -29,7 +29,7 @@ using System.Text;
 /// 
 namespace BmsApplication.Util
 {
-    public class ConvertUtil
+    public static class ConvertUtil
     {
         /// <summary>
         /// HEX字符(4byte:0~F)的最高位在转义为ascii字符时的对就值
@@ -355,13 +355,13 @@ namespace BmsApplication.Util
         /// <param name="hexHigh"></param>
         /// <param name="hexLow"></param>
         /// <returns></returns>
-        public static short Hex8toInt10(byte hexHigh, byte hexLow)
+        public static short Hex8toInt10(this byte hexHigh, byte hexLow)
         {
             // The short cast makes values of 0x8000 or more negative: 0xFF, 0xFE gives -2.
             return (short)((hexHigh << 8) | hexLow);
         }
 
-        public static ushort Hex8toUint10(byte hexHigh, byte hexLow)
+        public static ushort Hex8toUint10(this byte hexHigh, byte hexLow)
         {
             return (ushort)((hexHigh << 8) | hexLow);
         }
@@ -537,7 +537,7 @@ namespace BmsApplication.Util
         {
             return BitConverter.ToString(bytes);
         }
-        public static string Bytes2HexString(byte bytes)
+        public static string Bytes2HexString(this byte bytes)
         {
             return BitConverter.ToString(new byte[] { bytes });
         }
