@@ -140,6 +140,44 @@ namespace BmsApplication.Service.CAN.PCAN
 
     }
 
+    /// <summary>
+    /// Kind of PCAN device behind a channel
+    /// </summary>
+    public enum TPCANDevice : byte
+    {
+        /// <summary>
+        /// No device
+        /// </summary>
+        PCAN_NONE = 0x00,
+
+        /// <summary>
+        /// PCAN-USB adapter
+        /// </summary>
+        PCAN_USB = 0x01
+    }
+
+    /// <summary>
+    /// Type of a PCAN message, as flags
+    /// </summary>
+    [Flags]
+    public enum TPCANMessageType : byte
+    {
+        /// <summary>
+        /// Data frame with an 11-bit identifier
+        /// </summary>
+        PCAN_MESSAGE_STANDARD = 0x00,
+
+        /// <summary>
+        /// Remote frame
+        /// </summary>
+        PCAN_MESSAGE_RTR = 0x01,
+
+        /// <summary>
+        /// 29-bit identifier
+        /// </summary>
+        PCAN_MESSAGE_EXTENDED = 0x02
+    }
+
     #endregion
 
     #region Structures
