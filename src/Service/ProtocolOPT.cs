@@ -21,9 +21,6 @@ namespace BmsApplication.Service
         public static Hashtable protocolTable = new Hashtable
         {
             { "1363", (int)ProtocolNameEnum.Protocol1363 },
-            { "NMEA", (int)ProtocolNameEnum.ProtocolNMEA },
-            { "ISDN", (int)ProtocolNameEnum.ProtocolISDN },
-            { "update", (int)ProtocolNameEnum.ProtocolupGrade },
             { "BackupPower", 4 },
         };
 
