@@ -114,6 +114,8 @@ namespace BmsApplication.Service.CAN.GCAN
             for (int i = 0; i < length; i++)
             {
                 if (send[i].DataLen > 8 || send[i].Data == null || send[i].Data.Length < send[i].DataLen) return ECANStatus.STATUS_ERR;
+                // An 11-bit frame cannot carry a larger id.
+                if (send[i].ExternFlag == 0 && send[i].ID > 0x7FF) return ECANStatus.STATUS_ERR;
                 var data = new byte[send[i].DataLen];
                 System.Array.Copy(send[i].Data, data, data.Length);
                 Channel0.Send(new CanBusFrame

@@ -79,6 +79,8 @@ namespace BmsApplication.Service.CAN.PCAN
             if (channel != PCAN_USBBUS1) return TPCANStatus.PCAN_ERROR_ILLHW;
             if (!Usb1.Online) return TPCANStatus.PCAN_ERROR_INITIALIZE;
             if (msg.LEN > 8 || msg.DATA == null || msg.DATA.Length < msg.LEN) return TPCANStatus.PCAN_ERROR_ILLPARAMVAL;
+            // An 11-bit frame cannot carry a larger id.
+            if ((msg.MSGTYPE & TPCANMessageType.PCAN_MESSAGE_EXTENDED) == 0 && msg.ID > 0x7FF) return TPCANStatus.PCAN_ERROR_ILLPARAMVAL;
             var data = new byte[msg.LEN];
             System.Array.Copy(msg.DATA, data, msg.LEN);
             Usb1.Send(new CanBusFrame
