@@ -6,6 +6,7 @@ using System.Threading;
 using BmsApplication.Model;
 using BmsApplication.Model.UpGrade;
 using BmsApplication.Service;
+using BmsApplication.Service.UpGrade;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -30,6 +31,7 @@ namespace BmsApplication.Tests
 
         public void Dispose()
         {
+            BmsUpGrade.GetInstance().SendReadFile?.Abort(); // a transfer left unfinished would reopen the port
             SerialService.GetInstance().CloseSerialPort();
         }
 
@@ -102,6 +104,7 @@ namespace BmsApplication.Tests
                 for (int pack = 0; pack < 3; pack++) Assert.Equal(3, (int)Progress(pack, CanService.CanRx)["TotalPack"]);
                 var end = Progress(3, CanService.CanRx);
                 Assert.Equal((3, "02"), ((int)end["TotalPack"], (string)end["Cid2"]));
+                Assert.True(BmsUpGrade.GetInstance().SendReadFile.Join(1000), "the send thread ends with the upgrade");
             }
             finally
             {
@@ -189,6 +192,7 @@ namespace BmsApplication.Tests
                 Expect(dev, 0x1004F07E, 0x45, 0x4E, 0x44);
                 Reply(UpGradeModel.ID_BMS_Enum.BMSSentOverCmd, 0x45, 0x4E, 0x44, (byte)UpGradeModel.Info2Msg.EOK);
                 Assert.Equal(3, (int)Progress(3)["TotalPack"]);
+                Assert.True(BmsUpGrade.GetInstance().SendReadFile.Join(2000), "the send thread ends with the upgrade");
             }
         }
 
