@@ -20,6 +20,11 @@ namespace BmsApplication.Tests
         private static readonly DateTime Now = DateTime.Now;
         private static HistoryRecordsDao Dao => HistoryRecordsDao.GetInstance();
 
+        public HistoryTests()
+        {
+            TestHost.RequireRunnerBesideTests();
+        }
+
         private static string At(double hours) =>
             Now.AddHours(hours).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 

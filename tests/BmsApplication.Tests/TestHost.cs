@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using BmsApplication.Service;
@@ -58,6 +59,18 @@ namespace BmsApplication.Tests
                 if (left <= 0 || !Received.TryTake(out var msg, left)) return null;
                 if (match(msg)) return msg;
             }
+        }
+
+        /// <summary>
+        /// The program keeps DataBase/ (page config, history) beside Application.ExecutablePath: with the
+        /// xunit console runner copied beside the tests that is this output folder, where the build copies
+        /// DataBase/; under `dotnet test` it is the SDK's testhost folder. Tests touching DataBase/ call this.
+        /// </summary>
+        public static void RequireRunnerBesideTests()
+        {
+            string exeDir = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+            Assert.True(Path.GetFullPath(exeDir).TrimEnd('/', '\\') == Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory).TrimEnd('/', '\\'),
+                "the program's folder is " + exeDir + ": run the tests with xunit.console.exe from their output folder");
         }
 
         /// <summary>
