@@ -62,8 +62,9 @@ namespace BmsApplication.Util
         }
 
         /// <summary>
-        /// Returns the number of rows affected. No transaction is opened around the statement, since
-        /// the delete SQL ends with VACUUM, which SQLite refuses inside a transaction.
+        /// Returns the rows affected, summed over the statements as System.Data.SQLite does (a trailing
+        /// VACUUM repeats the count of the statement before it). No transaction is opened around the
+        /// SQL, since the delete SQL ends with VACUUM, which SQLite refuses inside a transaction.
         /// </summary>
         public static int ExecuteNonQuerySingleSql(string sql, params SQLiteParameter[] ps)
         {
