@@ -20,8 +20,8 @@ namespace BmsApplication.Tests
     [Collection("serial")]
     public class UpgradeTests : IDisposable
     {
-        private const string HostEnd = "/tmp/ttyBMS-host";
-        private const string DevEnd = "/tmp/ttyBMS-dev";
+        private static readonly string HostEnd = Environment.GetEnvironmentVariable("BMS_SERIAL_HOST") ?? "/tmp/ttyBMS-host";
+        private static readonly string DevEnd = Environment.GetEnvironmentVariable("BMS_SERIAL_DEV") ?? "/tmp/ttyBMS-dev";
         private static readonly byte[] Firmware = Enumerable.Range(0, 2500).Select(i => (byte)(i * 7 + i / 256)).ToArray();
 
         public UpgradeTests()
