@@ -350,7 +350,7 @@ namespace BmsApplication.Service.Protocol.GartaRix
         /// </summary>
         /// <param name="len">数据域的长度</param>
         /// <returns>含长度校验的LENGTH</returns>
-        private static byte[] _LENGTH_generate(int len)
+        internal static byte[] _LENGTH_generate(int len)
         {
             var LENID = _LENID_generate(len);
             var LCHSUM = _LCHKSUM_generate(LENID);
@@ -363,14 +363,14 @@ namespace BmsApplication.Service.Protocol.GartaRix
         /// LENGTH check
         /// </summary>
         /// <returns>check flow</returns>
-        private static bool _LENGTH_check(byte[] buf)
+        internal static bool _LENGTH_check(byte[] buf)
         {
             // On a value built by _LENGTH_generate this returns true, because the top nibble is
             // masked out before the sum.
             return (byte)((buf[0] & 0xf0) >> 4) == _LCHKSUM_generate(buf);
         }
 
-        private static byte[] _CHKSUM_generate(byte[] buf)
+        internal static byte[] _CHKSUM_generate(byte[] buf)
         {
             var CHKSUM = new byte[2];
             int tmp = 0;

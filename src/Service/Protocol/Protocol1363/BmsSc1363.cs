@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BmsApplication.Model;
+using BmsApplication.Service.Protocol.GartaRix;
 using BmsApplication.Util;
 using log4net;
 using Newtonsoft.Json;
@@ -16,7 +17,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
     /// Frames, checks and dispatches 1363 messages (VER 0x22). A frame is the head, then ASCII-hex of
     /// VER ADR CID1 CID2 LENGTH INFO CHKSUM, then CR. LENGTH is LCHKSUM (4 bits) + LENID (12 bits,
     /// the count of INFO characters); CHKSUM is the two's complement of the sum of the characters
-    /// from VER to the end of INFO. The head is settable: '~' for 1363, another for BackupPower.
+    /// from VER to the end of INFO (computed as PyLonSc1363 does). The head is settable: '~' for 1363, another for BackupPower.
     /// </summary>
     public static class BmsSc1363
     {
@@ -53,13 +54,13 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             {
                 commandInfo = new byte[0];
             }
-            var length = _LENGTH_generate(commandInfo.Length * 2);
+            var length = PyLonSc1363._LENGTH_generate(commandInfo.Length * 2);
             var body = new List<byte> { ver, adr, cid1, cid2, length[0], length[1] };
             body.AddRange(commandInfo);
             var ascii = ConvertUtil.Hex_2_Ascii(body.ToArray());
             var frame = new List<byte> { ProtocolHead };
             frame.AddRange(ascii);
-            frame.AddRange(ConvertUtil.Hex_2_Ascii(_CHKSUM_generate(ascii)));
+            frame.AddRange(ConvertUtil.Hex_2_Ascii(PyLonSc1363._CHKSUM_generate(ascii)));
             frame.Add(protocolTail);
             return frame.ToArray();
         }
@@ -88,7 +89,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
                 ConvertUtil.AsciiHex2Hex(ascii[head + 9], ascii[head + 10]),
                 ConvertUtil.AsciiHex2Hex(ascii[head + 11], ascii[head + 12])
             };
-            if (!_LENGTH_check(length))
+            if (!PyLonSc1363._LENGTH_check(length))
             {
                 logger.Info("LCHKSUM error");
                 return null;
@@ -106,7 +107,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             int chkPos = head + HeaderChars + lenId;
             ushort srcChksum = ConvertUtil.AsciiHex2Hex(ascii[chkPos], ascii[chkPos + 1])
                 .Hex8toUint10(ConvertUtil.AsciiHex2Hex(ascii[chkPos + 2], ascii[chkPos + 3]));
-            var chksum = _CHKSUM_generate(ascii.Skip(head + 1).Take(12 + lenId).ToArray());
+            var chksum = PyLonSc1363._CHKSUM_generate(ascii.Skip(head + 1).Take(12 + lenId).ToArray());
             if (chksum[0].Hex8toUint10(chksum[1]) != srcChksum)
             {
                 logger.Info("CHKSUM error");
@@ -247,48 +248,6 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
             int lenId = ((rep[5] & 0x0F) << 8) | rep[6];
             return rep.Skip(7).Take(lenId / 2).ToArray();
-        }
-
-        #endregion
-
-        #region SM request generate function
-
-        /// <summary>
-        /// LCHKSUM: the sum of the three LENID nibbles mod 16, negated within 4 bits.
-        /// </summary>
-        private static byte _LCHKSUM_generate(byte[] lenId)
-        {
-            int sum = (lenId[0] & 0x0F) + ((lenId[1] >> 4) & 0x0F) + (lenId[1] & 0x0F);
-            return (byte)((~(sum % 16) + 1) & 0x0F);
-        }
-
-        /// <summary>
-        /// LENGTH = LCHKSUM in the top 4 bits, LENID (12 bits) below.
-        /// </summary>
-        private static byte[] _LENGTH_generate(int len)
-        {
-            var lenId = new[] { (byte)((len >> 8) & 0x0F), (byte)(len & 0xFF) };
-            lenId[0] |= (byte)(_LCHKSUM_generate(lenId) << 4);
-            return lenId;
-        }
-
-        private static bool _LENGTH_check(byte[] length)
-        {
-            return ((length[0] >> 4) & 0x0F) == _LCHKSUM_generate(length);
-        }
-
-        /// <summary>
-        /// CHKSUM: two's complement of the character sum mod 65536, high byte first.
-        /// </summary>
-        private static byte[] _CHKSUM_generate(byte[] buf)
-        {
-            int sum = 0;
-            foreach (var b in buf)
-            {
-                sum += b;
-            }
-            int chk = (~(sum % 65536) + 1) & 0xFFFF;
-            return new[] { (byte)(chk >> 8), (byte)(chk & 0xFF) };
         }
 
         #endregion
