@@ -15,7 +15,8 @@ namespace BmsApplication.Tests
     /// <summary>
     /// Job 15, firmware upgrade: a 2500-byte file (3 packs of 1024, the last padded with 0xFF) sent
     /// over CAN to the BMS stand-in and over the serial line stand-in (run the tests through
-    /// stubs/serial/with-line.sh), whose replies the test gives to the receive path.
+    /// stubs/serial/with-line.sh), whose replies the test gives to the receive path; and protocol 1
+    /// over serial with files of whole packs.
     /// </summary>
     [Collection("serial")]
     public class UpgradeTests : IDisposable
@@ -32,6 +33,7 @@ namespace BmsApplication.Tests
         public void Dispose()
         {
             BmsUpGrade.GetInstance().SendReadFile?.Abort(); // a transfer left unfinished would reopen the port
+            BmsUpGrade.status = BmsUpGrade.command.Run; // a protocol 1 upgrade left unfinished would take every reply
             SerialService.GetInstance().CloseSerialPort();
         }
 
@@ -65,13 +67,14 @@ namespace BmsApplication.Tests
             return found;
         }
 
-        private static void LoadAndStart(int usbType)
+        private static void LoadAndStart(int usbType, byte[] file = null, int protocolID = 0)
         {
+            file = file ?? Firmware;
             Page("{\"Protocol\":\"update\",\"ADR\":1,\"CID2\":0,\"commandInfo\":{\"fileName\":\"bms.bin\",\"fileContent\":\""
-                 + Convert.ToBase64String(Firmware) + "\",\"sentDelay\":0}}");
+                 + Convert.ToBase64String(file) + "\",\"sentDelay\":0}}");
             var loaded = Progress(0);
-            Assert.Equal(("00", 3, 2500, true), ((string)loaded["Cid2"], (int)loaded["TotalPack"], (int)loaded["TotalFrame"], (bool)loaded["Result"]));
-            Page("{\"Protocol\":\"update\",\"ADR\":1,\"CID2\":1,\"commandInfo\":{\"protocolID\":0,\"usbType\":" + usbType
+            Assert.Equal(("00", (file.Length + 1023) / 1024, file.Length, true), ((string)loaded["Cid2"], (int)loaded["TotalPack"], (int)loaded["TotalFrame"], (bool)loaded["Result"]));
+            Page("{\"Protocol\":\"update\",\"ADR\":1,\"CID2\":1,\"commandInfo\":{\"protocolID\":" + protocolID + ",\"usbType\":" + usbType
                  + ",\"serialBaudRate\":0,\"sentDelay\":0}}");
         }
 
@@ -223,6 +226,70 @@ namespace BmsApplication.Tests
                 LoadAndStart(0);
                 Assert.Throws<TimeoutException>(() => dev.ReadByte());
                 Assert.Equal(0ul, UpGradeModel.Param.UpdateStatus);
+            }
+        }
+
+        /// <summary>
+        /// Serial, protocol 1 (the BMS answers each step with one byte: 3C reset, 41 handshake, 30
+        /// pack received): open the line, load this file, start; returns the device end, emptied.
+        /// </summary>
+        private static SerialPort StartProtocol1(byte[] file)
+        {
+            Assert.True(File.Exists(DevEnd), "serial line not up: run the tests through stubs/serial/with-line.sh");
+            TestHost.Send("{\"Protocol\":\"openSerialPort\",\"commandInfo\":{\"portName\":\"" + HostEnd + "\",\"baudRate\":\"9600\"}}");
+            Assert.NotNull(TestHost.Next(m => m.Contains("SerialOpen")));
+            var dev = new SerialPort(DevEnd, 9600) { ReadTimeout = 5000 };
+            dev.Open();
+            try
+            {
+                LoadAndStart(0, file, 1);
+            }
+            catch (TypeInitializationException)
+            {
+                // The start waits in BmsUpGrade.Delay, whose Application.DoEvents throws under Mono
+                // without a display; the program's web task logs that and goes on, as here.
+            }
+            Thread.Sleep(200);
+            dev.DiscardInBuffer();
+            return dev;
+        }
+
+        /// <summary>One answer byte of the protocol 1 BMS given to the receive path; returns the next count bytes the PC sends.</summary>
+        private static byte[] Answer(SerialPort dev, byte answer, int count)
+        {
+            ProtocolTxRx.GetInstance().ComReceiveDataEvent(null, new SerialPortEventArgs { receivedBytes = new[] { answer } });
+            Assert.Equal(0, TestHost.Parse());
+            var sent = new byte[count];
+            ReadAll(dev, sent, 0, count);
+            return sent;
+        }
+
+        [Fact]
+        public void Protocol1UpgradeOfWholePacksEnds()
+        {
+            var file = Firmware.Take(2048).ToArray();
+            using (var dev = StartProtocol1(file))
+            {
+                Assert.Equal(new byte[] { 0x78, 0x79, 0x7A }, Answer(dev, 0x3C, 3));
+                Assert.Equal(new byte[] { 2 + 100 }, Answer(dev, 0x41, 1));
+                for (int pack = 0; pack < 2; pack++)
+                {
+                    Assert.Equal(file.Skip(pack * 1024).Take(1024), Answer(dev, 0x30, 1026).Take(1024));
+                }
+                var end = Progress(1);
+                Assert.Equal((2, "02"), ((int)end["TotalPack"], (string)end["Cid2"]));
+                Assert.Equal(BmsUpGrade.command.Run, BmsUpGrade.status);
+            }
+        }
+
+        [Fact]
+        public void Protocol1PackCountAboveOneByteGoesInTwo()
+        {
+            var file = Enumerable.Range(0, 155 * 1024).Select(i => (byte)i).ToArray();
+            using (var dev = StartProtocol1(file))
+            {
+                Answer(dev, 0x3C, 3);
+                Assert.Equal(new byte[] { 0x00, 155 + 100 }, Answer(dev, 0x41, 2));
             }
         }
     }

@@ -525,7 +525,7 @@ namespace BmsApplication.Service.UpGrade
             {
                 logger.Info("ShakeHandOk");
                 //握手成功发送码数命令
-                if (FileOpt.publicParams.TotalPack < 0xFF)
+                if (FileOpt.publicParams.TotalPack + 100 < 0xFF)
                 {
                     byte[] sendData = { (byte)(FileOpt.publicParams.TotalPack + 100) };
                     if (SerialService.IsOpen())
@@ -585,10 +585,10 @@ namespace BmsApplication.Service.UpGrade
                     {
                         UpLoadData[j++] = 0XFF;
                     }
-                    // In the 2500-byte example this sets the counter to 2500 / 1024 = 2. The
-                    // increment below then makes it 3, which equals TotalPack, so the completion
-                    // branch further down runs.
-                    UpDateParam.UpdateCount = FileOpt.publicParams.FileLength / UpDateParam.EachFrameLength;
+                    // This sets the counter to the last pack's index, 2 in the 2500-byte example
+                    // (also for a file of whole packs). The increment below then makes it 3, which
+                    // equals TotalPack, so the completion branch further down runs.
+                    UpDateParam.UpdateCount = framNum;
                     if ((UpDateParam.UpdataStatus & command.RecOk) != 0)
                     {
 
