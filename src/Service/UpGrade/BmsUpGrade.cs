@@ -180,6 +180,7 @@ namespace BmsApplication.Service.UpGrade
             catch (Exception ex)
             {
                 result = false;
+                FileOpt.publicParams.FilePath = null;
                 logger.Error(ex);
             }
 
