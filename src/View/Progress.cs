@@ -64,6 +64,9 @@ namespace BmsApplication.View
 
         public void AddProgress()
         {
+            // Load runs once per instance, and a hidden form is shown again for the next file, so
+            // Maximum follows the file loaded now.
+            progressBar1.Maximum = (int)FileOpt.publicParams.FileLength + 1;
             // Clamping the shared offset keeps the Value assignment within Maximum, which
             // ProgressBar requires.
             if (UpGradeModel.Param.offset >= progressBar1.Maximum)
@@ -85,6 +88,11 @@ namespace BmsApplication.View
 
         private void Progress_FormClosing(object sender, FormClosingEventArgs e)
         {
+            // Application exit, shutdown and the like close the form for real.
+            if (e.CloseReason != CloseReason.UserClosing && e.CloseReason != CloseReason.None)
+            {
+                return;
+            }
             (sender as Form).Hide();
             // Cancelling keeps the form for reuse. FormClosed is not raised for this close, so
             // ProgressOpened keeps the value set in Load.
