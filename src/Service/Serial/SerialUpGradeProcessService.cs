@@ -529,6 +529,8 @@ namespace BmsApplication.Service.Serial
 
         public static int UpdateParallel()
         {
+            // Every _IsInputStatus call below clears 4096, so it is read first.
+            var packNoOk = _isStatus(4096);
             if (UpGradeModel.Param.UpdateStatus == 0)
             {
                 return (int) ErrorCode.EOK;
@@ -551,9 +553,8 @@ namespace BmsApplication.Service.Serial
                 _setStatus(1024);
             }
 
-            // 4096 is read with _isStatus here, so it survives until _IsInputStatus clears it in
-            // the next check.
-            if (_isStatus(4096))
+            // 4096 as read before the checks above, which cleared it.
+            if (packNoOk)
             {
                 logger.Info("PackNo OK");
                 _setUpdating();
