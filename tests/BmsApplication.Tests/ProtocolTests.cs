@@ -114,6 +114,10 @@ namespace BmsApplication.Tests
         [InlineData(0x44, "{\"commandGroup\":1}", "01", "110102000000000000000000000000000000", "Warnstate.No_alarm_list.pack_OVCHG_alarm", "2")]
         [InlineData(0x4D, "{}", "", "07E80C0D0E0F10", "Year", "2024")]
         [InlineData(0x4F, "{}", "", "", "Protocol_Ver", "2.2")]
+        // 0x44 with 2 cells and 1 temperature: each list starts after its count.
+        [InlineData(0x44, "{\"commandGroup\":1}", "01", Alarm44, "Warnstate.No_alarm_list.cell_No_CHG_OV_alarm_list[0]", "1")]
+        [InlineData(0x44, "{\"commandGroup\":1}", "01", Alarm44, "Warnstate.No_alarm_list.cell_No_fail_alarm_list[1]", "6")]
+        [InlineData(0x44, "{\"commandGroup\":1}", "01", Alarm44, "Warnstate.No_alarm_list.cell_No_TEMP_Senor_fail_alarm_list[0]", "8")]
         public void Read_IsFramedAndItsReplyBroadcast(int cid2, string commandInfo, string info, string replyInfo, string path, string value)
         {
             var req = Request(string.Format(Cmd, "1363", cid2, commandInfo));
@@ -121,6 +125,8 @@ namespace BmsApplication.Tests
             var data = Data(Reply(Frame('~', "22014600", replyInfo)));
             Assert.Equal(value, (string)data.SelectToken(path));
         }
+
+        private const string Alarm44 = "0001" + "0000000000000000000000000000" + "02010203040506" + "010708";
 
         [Fact]
         public void Write_IsFramedFromTheFieldsAndAcknowledged()

@@ -268,19 +268,18 @@ namespace BmsApplication.Service.Protocol.GartaRix
                 monitor_cells_num = rep[++index]
             };
             int lengthCell = recoveryMessageModel.monitor_cells_num;
-            // The cell lists start at index, the slot of the count byte itself, so the first
-            // element is the count. For example, with the count at 20 and 3 cells, the lists start
-            // at 20, 23 and 26.
-            recoveryMessageModel.cell_No_CHG_OV_alarm_list = _CollectCellStatusList(rep, index, lengthCell);
-            recoveryMessageModel.cell_No_DISCH_UNDV_alarm_list = _CollectCellStatusList(rep, index + lengthCell, lengthCell);
-            recoveryMessageModel.cell_No_fail_alarm_list = _CollectCellStatusList(rep, index + lengthCell * 2, lengthCell);
-            // The temperature count is read from index+1+3*cells. startIndex is one less than
-            // that, so the temperature lists also begin on their count byte.
+            // index is the slot of the count byte, so the cell lists start one byte after it. For
+            // example, with the count at 20 and 3 cells, the lists start at 21, 24 and 27.
+            recoveryMessageModel.cell_No_CHG_OV_alarm_list = _CollectCellStatusList(rep, index + 1, lengthCell);
+            recoveryMessageModel.cell_No_DISCH_UNDV_alarm_list = _CollectCellStatusList(rep, index + 1 + lengthCell, lengthCell);
+            recoveryMessageModel.cell_No_fail_alarm_list = _CollectCellStatusList(rep, index + 1 + lengthCell * 2, lengthCell);
+            // The temperature count is read from index+1+3*cells, which is startIndex, so the
+            // temperature lists begin one byte after it.
             recoveryMessageModel.monitor_TEMPs_num = rep[++index + lengthCell * 3];
             int startIndex = index + lengthCell * 3;
             int lengthTemp = recoveryMessageModel.monitor_TEMPs_num;
-            recoveryMessageModel.cell_No_H_TEMP_alarm_list = _CollectCellStatusList(rep, startIndex, lengthTemp);
-            recoveryMessageModel.cell_No_TEMP_Senor_fail_alarm_list = _CollectCellStatusList(rep, startIndex + lengthTemp, lengthTemp);
+            recoveryMessageModel.cell_No_H_TEMP_alarm_list = _CollectCellStatusList(rep, startIndex + 1, lengthTemp);
+            recoveryMessageModel.cell_No_TEMP_Senor_fail_alarm_list = _CollectCellStatusList(rep, startIndex + 1 + lengthTemp, lengthTemp);
             return recoveryMessageModel;
         }
 

@@ -126,12 +126,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             };
 
             var num = no_alarm.monitor_cells_num;
-            // Since index still points at the count byte, each cell list starts at the count
-            // itself: the first entry is the count, and the last cell of each list falls into the
-            // next block.
-            no_alarm.cell_No_CHG_OV_alarm_list = _CollectCellStatusList(rep, index, num);
-            no_alarm.cell_No_DISCH_UNDV_alarm_list = _CollectCellStatusList(rep, index + num, num);
-            no_alarm.cell_No_fail_alarm_list = _CollectCellStatusList(rep, index + num * 2, num);
+            // index still points at the count byte, so each cell list starts one byte after it.
+            no_alarm.cell_No_CHG_OV_alarm_list = _CollectCellStatusList(rep, index + 1, num);
+            no_alarm.cell_No_DISCH_UNDV_alarm_list = _CollectCellStatusList(rep, index + 1 + num, num);
+            no_alarm.cell_No_fail_alarm_list = _CollectCellStatusList(rep, index + 1 + num * 2, num);
 
             // This skips the count byte, so with num = 4 the temperature count is read from byte
             // 29 (17 + 12).
@@ -140,10 +138,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             no_alarm.monitor_TEMPs_num = rep[index + num * 3];
             var new_index = index + num * 3;
             var new_num = no_alarm.monitor_TEMPs_num;
-            // new_index points at the temperature count byte, so these lists also start at the
-            // count, as the cell lists do.
-            no_alarm.cell_No_H_TEMP_alarm_list = _CollectCellStatusList(rep, new_index, new_num);
-            no_alarm.cell_No_TEMP_Senor_fail_alarm_list = _CollectCellStatusList(rep, new_index + new_num, new_num);
+            // new_index points at the temperature count byte, so these lists also start one byte
+            // after their count, as the cell lists do.
+            no_alarm.cell_No_H_TEMP_alarm_list = _CollectCellStatusList(rep, new_index + 1, new_num);
+            no_alarm.cell_No_TEMP_Senor_fail_alarm_list = _CollectCellStatusList(rep, new_index + 1 + new_num, new_num);
 
             return no_alarm;
         }
