@@ -114,7 +114,9 @@ namespace BmsApplication.Tests
         [InlineData(0x44, "{\"commandGroup\":1}", "01", "110102000000000000000000000000000000", "Warnstate.No_alarm_list.pack_OVCHG_alarm", "2")]
         [InlineData(0x4D, "{}", "", "07E80C0D0E0F10", "Year", "2024")]
         [InlineData(0x4F, "{}", "", "", "Protocol_Ver", "2.2")]
-        // 0x44 with 2 cells and 1 temperature: each list starts after its count.
+        // 0x43: DATAFLAG, then pack count and one status per pack; 0x44 with 2 cells and 1
+        // temperature: each list starts after its count.
+        [InlineData(0x43, "{}", "", "00020103", "_Runstate.No_CHG_DISCH_status_list[1]", "3")]
         [InlineData(0x44, "{\"commandGroup\":1}", "01", Alarm44, "Warnstate.No_alarm_list.cell_No_CHG_OV_alarm_list[0]", "1")]
         [InlineData(0x44, "{\"commandGroup\":1}", "01", Alarm44, "Warnstate.No_alarm_list.cell_No_fail_alarm_list[1]", "6")]
         [InlineData(0x44, "{\"commandGroup\":1}", "01", Alarm44, "Warnstate.No_alarm_list.cell_No_TEMP_Senor_fail_alarm_list[0]", "8")]

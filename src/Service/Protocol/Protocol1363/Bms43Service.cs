@@ -77,12 +77,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
             var protocol43Model = new Protocol43Model();
 
-            // Byte 0 is used both as the data flag and as the number of bytes taken after it. Take
-            // stops quietly if the reply is shorter than that.
-            var num = rep[0];
+            // Byte 0 is the data flag; the run state (pack count, then statuses) is the rest, as
+            // in the alarm reply.
             protocol43Model.DATA_FLAG = rep[0];
 
-            protocol43Model._Runstate = _Collect_RUNSTATE_List(rep.Skip(1).Take(num).ToArray());
+            protocol43Model._Runstate = _Collect_RUNSTATE_List(rep.Skip(1).ToArray());
             return protocol43Model;
         }
 
