@@ -196,6 +196,9 @@ namespace BmsApplication.Tests
             var data = Data(Reply(Frame('~', "20024600", "0000010201190A320A0000000000")));
             Assert.Equal("44", (string)data["Cid2"]);
             Assert.True((bool)data.SelectToken("_V_status_list.cell_OVV_PROT"));
+            // A cell failure in status group 4 stays set when group 5 has none.
+            data = Data(Reply(Frame('~', "20024600", "0000010201190A320A0000000100")));
+            Assert.True((bool)data.SelectToken("_V_status_list.cell_fail"));
         }
 
         [Theory]

@@ -156,8 +156,8 @@ namespace BmsApplication.Service.Protocol.GartaRix
                     for (int i = 0; i < 8; i++)
                     {
                         GartaRix_44Model.GetInstance().status5[i] = (byte)toListHighFiLow[i];
-                        // The locals start false on every call, so this guard does not carry state
-                        // over from group 4. Group 5 overwrites cell_fail with its own result.
+                        // The locals start false on every call; group 4's result is kept below by
+                        // or-ing into cell_fail, which group 4 set just before.
                         if (!cell_warning && !read_fail_warning)
                         {
                             if (toListHighFiLow[i] == 1)
@@ -170,7 +170,7 @@ namespace BmsApplication.Service.Protocol.GartaRix
                             }
                         }
                     }
-                    Protocol42Model.GetInstance()._V_status_list.cell_fail = read_fail_warning || cell_warning;
+                    Protocol42Model.GetInstance()._V_status_list.cell_fail |= read_fail_warning || cell_warning;
                     break;
                 default:
                     break;
