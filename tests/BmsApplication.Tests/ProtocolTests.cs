@@ -140,6 +140,18 @@ namespace BmsApplication.Tests
         }
 
         [Fact]
+        public void AnalogData_DirectionFlagsFollowTheLatestReply()
+        {
+            Request(string.Format(Cmd, "1363", 0x42, "{\"commandGroup\":1}"));
+            // No cells or temperatures; the current status word (bytes 28-29) carries the direction in bits 12-14.
+            Func<string, JObject> reply = c => Data(Reply(Frame('~', "22014600", new string('0', 56) + c + new string('0', 58))));
+            Assert.True((bool)reply("1000").SelectToken("_C_status_list.CHG_status"));
+            var data = reply("0000");
+            Assert.True((bool)data.SelectToken("_C_status_list.DISCH_status"));
+            Assert.False((bool)data.SelectToken("_C_status_list.CHG_status"));
+        }
+
+        [Fact]
         public void B0_ModuleParamsAreFramedAndAcknowledged()
         {
             var req = Request("{\"Protocol\":\"1363\",\"VER\":34,\"ADR\":1,\"CID1\":70,\"CID2\":176,\"content\":{\"commandGroup\":1,\"operation\":2,\"module\":3,\"function\":{\"functionId\":3,\"bmsId\":\"AB\"}}}");

@@ -209,9 +209,8 @@ namespace BmsApplication.Service.Protocol.GartaRix
 
         /// <summary>
         /// Decodes the longer reply layout into the shared model without deleting it first. Status
-        /// objects are taken from the model and only overwritten, so stale values survive unless
-        /// the Clear methods run before this. Voltages, current and capacities are scaled by 100
-        /// here instead of 1000 and 10.
+        /// objects are taken from the model and overwritten. Voltages, current and capacities are
+        /// scaled by 100 here instead of 1000 and 10.
         /// </summary>
         public Protocol42Model SM_Response_42_Service1(byte[] rep)
         {
@@ -382,8 +381,9 @@ namespace BmsApplication.Service.Protocol.GartaRix
             cStatus.C_multiplier = 0;
             cStatus.C_limit = (c[11] == 1) ? true : false;
             // Elements 14, 13 and 12 form a 3-bit state from 0 to 7. For example, bits 1, 0, 0
-            // give 4, which is no load. Values 5 to 7 set nothing. Cases only ever set a flag to
-            // true, so without ClearCStatusList an older state stays set alongside the new one.
+            // give 4, which is no load. The five state flags are cleared first, so an older state
+            // does not stay set alongside the new one; values 5 to 7 leave them all false.
+            cStatus.DISCH_status = cStatus.CHG_status = cStatus.load_online_status = cStatus.CHG_online_status = cStatus.no_load_status = false;
             switch ((int)(c[14] * 2 * 2 + c[13] * 2 + c[12]))
             {
                 case 0:

@@ -387,14 +387,13 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             _C_status_list.C_multiplier = 0; //电流倍率这个不做解析了
             _C_status_list.C_limit = status[11] == 1;
 
-            // Bits 12 to 14 form a 3-bit code. Values 5 to 7 match no case and leave every
-            // direction flag as it was.
+            // Bits 12 to 14 form a 3-bit code. The model object is shared, so every direction
+            // flag is cleared first; values 5 to 7 match no case and leave them all false.
             var binaryDirection = status[14] * 4 + status[13] * 2 + status[12];
+            _C_status_list.DISCH_status = _C_status_list.CHG_status = _C_status_list.load_online_status = _C_status_list.CHG_online_status = _C_status_list.no_load_status = false;
             switch (binaryDirection)
             {
                 case 0:
-                    // The direction flags are set but never cleared. Because the model object is
-                    // shared, a flag set by an earlier reply stays true later.
                     _C_status_list.DISCH_status = true;
                     break;
                 case 1:
