@@ -209,8 +209,8 @@ namespace BmsApplication.Service.Protocol.GartaRix
 
         /// <summary>
         /// Decodes the longer reply layout into the shared model without deleting it first. Status
-        /// objects are taken from the model and overwritten. Voltages, current and capacities are
-        /// scaled by 100 here instead of 1000 and 10.
+        /// objects are taken from the model and overwritten. SOC follows the total voltage, and
+        /// voltages, current and capacities are scaled by 100 here instead of 1000 and 10.
         /// </summary>
         public Protocol42Model SM_Response_42_Service1(byte[] rep)
         {
@@ -232,7 +232,7 @@ namespace BmsApplication.Service.Protocol.GartaRix
             dataIndex += TOT_TEMPs * 2;
             int TOT_Vshift = 100;
             response.TOT_Vs = getValeAndShift(rep[(dataIndex = dataIndex + 1) + rep_9 * 2], rep[(dataIndex = dataIndex + 1) + rep_9 * 2], TOT_Vshift);
-            response.SOC = getValeAndShift(rep[8], rep[9], TOT_Vshift);
+            response.SOC = getValeAndShift(rep[(dataIndex = dataIndex + 1) + rep_9 * 2], rep[(dataIndex = dataIndex + 1) + rep_9 * 2], TOT_Vshift);
             int TOT_Cshift = 100;
             response.TOT_C = _Parse2String_int_dot2(rep[(dataIndex = dataIndex + 1) + rep_9 * 2], rep[(dataIndex = dataIndex + 1) + rep_9 * 2], TOT_Cshift);
             response.pack_inter_RES = _Parse2String_uint_dot1(rep[(dataIndex = dataIndex + 1) + rep_9 * 2], rep[(dataIndex = dataIndex + 1) + rep_9 * 2], 10);
