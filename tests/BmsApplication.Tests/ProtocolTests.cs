@@ -130,13 +130,15 @@ namespace BmsApplication.Tests
 
         private const string Alarm44 = "0001" + "0000000000000000000000000000" + "02010203040506" + "010708";
 
-        [Fact]
-        public void Write_IsFramedFromTheFieldsAndAcknowledged()
+        [Theory]
+        [InlineData(0x45, "{\"commandGroup\":1,\"commandType\":[32,1]}", "012001", "commandType", "20")]
+        [InlineData(0x45, "{\"commandGroup\":1,\"commandType\":[]}", "01", "commandType", "")]
+        public void Write_IsFramedFromTheFieldsAndAcknowledged(int cid2, string commandInfo, string info, string path, string value)
         {
-            var req = Request(string.Format(Cmd, "1363", 0x45, "{\"commandGroup\":1,\"commandType\":[32,1]}"));
-            Assert.Equal("012001", Check1363(req, '~', "22014645"));
+            var req = Request(string.Format(Cmd, "1363", cid2, commandInfo));
+            Assert.Equal(info, Check1363(req, '~', "220146" + cid2.ToString("X2")));
             var data = Data(Reply(Frame('~', "22014600", "")));
-            Assert.Equal("20", (string)data["commandType"]);
+            Assert.Equal(value, (string)data.SelectToken(path));
         }
 
         [Fact]

@@ -99,15 +99,13 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             // ArrayList holds boxed bytes, so ToArray(typeof(byte)) is needed to get a byte[] back
             // for Tx.
             bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, data.ToArray(typeof(byte)) as byte[]);
-            // Unlike the other send methods, the shared model is only updated when Tx succeeds.
-            // After a failed send it still holds the previous command's Result and Cid2.
+            // Result and Cid2 are written whether or not Tx succeeds, as the other send methods do.
+            Protocol45Model.GetInstance().Result = flag;
+            Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
             if (flag)
             {
-                Protocol45Model.GetInstance().Result = flag;
-                Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-                // Indexing commandType[0] throws when commandType is empty. This happens after the
-                // frame has already been sent.
-                Protocol45Model.GetInstance().commandType = ConvertUtil.Bytes2HexString(commandType[0]);
+                // An empty commandType gives an empty string here.
+                Protocol45Model.GetInstance().commandType = ConvertUtil.Bytes2HexString(commandType.Take(1).ToArray());
                 ArrayList datas = new ArrayList();
                 // opt is sized to the whole commandType but filled from index 1, so opt[0] stays
                 // 0. Example: commandType {0x20, 0xAA, 0xBB} gives opt {0x00, 0xAA, 0xBB}.
