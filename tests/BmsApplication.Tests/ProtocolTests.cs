@@ -133,6 +133,8 @@ namespace BmsApplication.Tests
         [Theory]
         [InlineData(0x45, "{\"commandGroup\":1,\"commandType\":[32,1]}", "012001", "commandType", "20")]
         [InlineData(0x45, "{\"commandGroup\":1,\"commandType\":[]}", "01", "commandType", "")]
+        // 0x82: 1.15 A is sent as 115 (0x0073), not 114 from the double 114.99999999999999.
+        [InlineData(0x82, "{\"zero_C\":1.15}", "010073" + "0000000000000000000000000000000000000000", "Cid2", "82")]
         public void Write_IsFramedFromTheFieldsAndAcknowledged(int cid2, string commandInfo, string info, string path, string value)
         {
             var req = Request(string.Format(Cmd, "1363", cid2, commandInfo));

@@ -50,9 +50,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         private static int _setValue(double input, double offSet)
         {
             // 32767 is passed through unscaled; every other value is multiplied by offSet and
-            // truncated toward zero, e.g. 1.237 with offSet 100 gives 123.
+            // truncated toward zero, e.g. 1.237 with offSet 100 gives 123. The product is taken in
+            // decimal, so 1.15 gives 115 rather than the double's 114.99999999999999.
             if (input != 32767)
-                return (int)(input * offSet);
+                return (int)((decimal)input * (decimal)offSet);
             else
                 return (int)input;
         }
