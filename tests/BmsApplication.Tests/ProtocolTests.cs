@@ -156,6 +156,21 @@ namespace BmsApplication.Tests
         }
 
         [Fact]
+        public void HistoryData_FlagsAndRecordTypeAreDecoded()
+        {
+            Request(string.Format(Cmd, "1363", 0x4B, "{\"commandGroup\":1,\"commandType\":0}"));
+            // Month byte 0x51: record type 1 (event code 5); alarm bit 8 (MOS over-temperature); protection bit 21 (fuse).
+            Func<string, string, JToken> reply = (month, counts) => Data(Reply(Frame('~', "22014600",
+                "000118" + month + "01000000" + "00000000" + counts + "00000000" + "00" + "000000000000" + "00000100" + "00200000" + "00000000")))["pack_No_History_Data_List"];
+            var rec = reply("51", "000000000000000500000000");
+            Assert.Equal("MOS管温度过高,", (string)rec["alarm_flag_list_string"]);
+            Assert.Equal("熔断丝烧断,", (string)rec["PROT_flag_list_string"]);
+            Assert.True((bool)rec.SelectToken("PROT_flag_list.fuse"));
+            Assert.Equal(5, (int)rec["EventCode"]);
+            Assert.Equal(0, (int)reply("05", "000000000000000000000000")["EventCode"]);
+        }
+
+        [Fact]
         public void B0_ModuleParamsAreFramedAndAcknowledged()
         {
             var req = Request("{\"Protocol\":\"1363\",\"VER\":34,\"ADR\":1,\"CID1\":70,\"CID2\":176,\"content\":{\"commandGroup\":1,\"operation\":2,\"module\":3,\"function\":{\"functionId\":3,\"bmsId\":\"AB\"}}}");

@@ -115,7 +115,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             Dictionary<int, string> codeMap = new Dictionary<int, string>{
             { 0,  "单体过高告警" }, { 1,  "单体过低告警" }, { 2,  "单体异常" }, { 3,  "压差过大" },
             { 4,  "累计总压过高" }, { 5,  "累计总压过低" }, { 6,  "环境温度过高告警" }, { 7,  "环境温度过低告警" },
-            { 8,  "MOS管温度过低" }, { 9,  "MOS管温度过高" }, { 10, "电池充电高温" }, { 11,  "电池充电低温" },
+            { 8,  "MOS管温度过高" }, { 9,  "MOS管温度过低" }, { 10, "电池充电高温" }, { 11,  "电池充电低温" },
             { 12,  "电池放电高温" }, { 13,  "电池放电低温" }, { 14,  "温差过大" }, { 15,  "充电MOS管故障" },
             { 16,  "放电MOS管故障" }, { 17,  "充电过流1" }, { 18,  "放电过流1" }, { 19,  "充电柜通信" },
             { 20,  "GPRS通信告警" }, { 21,  "消防告警" } };
@@ -160,13 +160,13 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
             Model.Protocol4BModel.Pack_No_History_Data protocol4BModel = Model.Protocol4BModel.GetInstance().pack_No_History_Data_List;
             string result = "";
-            protocol4BModel.PROT_flag_list.fuse = ConvertUtil.isBit(input, 22);
-            protocol4BModel.PROT_flag_list.SOC_L_PROT = ConvertUtil.isBit(input, 23);
-            protocol4BModel.PROT_flag_list.Short_circuit_PROT = ConvertUtil.isBit(input, 24);
-            protocol4BModel.PROT_flag_list.limit_C_PROT = ConvertUtil.isBit(input, 25);
-            protocol4BModel.PROT_flag_list.sample_fail = ConvertUtil.isBit(input, 26);
-            protocol4BModel.PROT_flag_list.NTC_fail = ConvertUtil.isBit(input, 27);
-            protocol4BModel.PROT_flag_list.SYS_fai = ConvertUtil.isBit(input, 28);
+            protocol4BModel.PROT_flag_list.fuse = ConvertUtil.isBit(input, 21);
+            protocol4BModel.PROT_flag_list.SOC_L_PROT = ConvertUtil.isBit(input, 22);
+            protocol4BModel.PROT_flag_list.Short_circuit_PROT = ConvertUtil.isBit(input, 23);
+            protocol4BModel.PROT_flag_list.limit_C_PROT = ConvertUtil.isBit(input, 24);
+            protocol4BModel.PROT_flag_list.sample_fail = ConvertUtil.isBit(input, 25);
+            protocol4BModel.PROT_flag_list.NTC_fail = ConvertUtil.isBit(input, 26);
+            protocol4BModel.PROT_flag_list.SYS_fai = ConvertUtil.isBit(input, 27);
             Dictionary<int, string> codeMap = new Dictionary<int, string>{
             { 0,  "单体过压保护" }, { 1,  "单体欠压保护" }, { 2,  "总体过压保护" }, { 3,  "总压欠压保护" },
             { 4,  "充电过流 1 保护" }, { 5,  "充电过流 2 保护" }, { 6,  "放电过流 1 保护" },
@@ -175,8 +175,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             { 15, "放电 MOS 故障" }, { 16, "电池锁定" }, { 17, "压差过大保护" }, { 18, "AFE 故障" },
             { 19, "满充保护" }, { 20, "断线保护" }, { 21, "熔断丝烧断" }, { 22, "SOC过低保护" }, { 23, "短路保护" },
             { 24, "限流频繁保护" }, { 25, "采样故障" }, { 26, "NTC故障" }, { 27, "系统故障" } };
-            // This range runs from 21 to 27, not 22 to 28 like the flags above, so the labels and
-            // the booleans come from different bits.
+            // The labels of bits 21 to 27 are the ones the flags above are set from.
             for (int i = 21; i <= 27; i++)
             {
                 if (ConvertUtil.isBit(input, i))
@@ -331,6 +330,8 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             pack_No_History_Data_List.CHG_depth = "0";
             pack_No_History_Data_List.DISCH_depth = "0";
             pack_No_History_Data_List.runnning_mile = "0";
+            pack_No_History_Data_List.EventCode = pack_No_History_Data_List.EventRecover = 0;
+            pack_No_History_Data_List.EventCodeList = pack_No_History_Data_List.EventRecoverList = null;
             // Record type 1 replaces the depth and mileage fields with 32-bit event and recover
             // masks. Both layouts use 12 bytes, so the fields that follow line up either way.
             if (recordType == 1)
