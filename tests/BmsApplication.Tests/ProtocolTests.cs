@@ -170,6 +170,17 @@ namespace BmsApplication.Tests
             Assert.Equal(0, (int)reply("05", "000000000000000000000000")["EventCode"]);
         }
 
+        [Theory]
+        [InlineData(2, "GpsFunction.longitude_list")]
+        [InlineData(3, "BluetoothFunction.mac_list")]
+        public void ExternModule_ARepeatedReadReplacesTheList(int module, string path)
+        {
+            Request(string.Format(Cmd, "1363", 0xA0, "{\"commandGroup\":1,\"operation\":1,\"module\":" + module + ",\"function\":[1,0]}"));
+            string info = "A00101" + module.ToString("X2") + "01020A0B";
+            Data(Reply(Frame('~', "22014600", info)));
+            Assert.Equal(new[] { "10", "11" }, Data(Reply(Frame('~', "22014600", info))).SelectToken(path).Select(t => (string)t));
+        }
+
         [Fact]
         public void B0_ModuleParamsAreFramedAndAcknowledged()
         {

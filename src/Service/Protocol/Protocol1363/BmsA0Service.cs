@@ -404,8 +404,8 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             instance.function = function;
         }
         /// <summary>
-        /// GPS and Bluetooth lists are not cleared here, so repeated reads keep appending. They
-        /// also leave instance.function untouched.
+        /// GPS and Bluetooth lists are cleared before filling, as the network lists are. They
+        /// leave instance.function untouched.
         /// </summary>
         private static void _ModuleGps(byte[] rep, int idx)
         {
@@ -417,12 +417,14 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             switch (idGps)
                 {
                     case 1://longitude
+                        instance.GpsFunction.longitude_list.Clear();
                         for (var i = 0; i < lenGps; i++)
                         {
                             instance.GpsFunction.longitude_list.Add(rep[idx++].ToString());
                         }
                         break;
                     case 2://latitude
+                        instance.GpsFunction.latitude_list.Clear();
                         for (var i = 0; i < lenGps; i++)
                         {
                             instance.GpsFunction.latitude_list.Add(rep[idx++].ToString());
@@ -443,12 +445,14 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             switch (idBluetooth)
             {
                 case 1://mac
+                    instance.BluetoothFunction.mac_list.Clear();
                     for (var i = 0; i < lenBluetooth; i++)
                     {
                         instance.BluetoothFunction.mac_list.Add(rep[idx++].ToString());
                     }
                     break;
                 case 2://pass_word
+                    instance.BluetoothFunction.pass_word_list.Clear();
                     for (var i = 0; i < lenBluetooth; i++)
                     {
                         instance.BluetoothFunction.pass_word_list.Add(rep[idx++].ToString());
