@@ -259,8 +259,9 @@ namespace BmsApplication.Service.Protocol.GartaRix
                         if (ConvertUtil.Hex8toUint10(chksum[0], chksum[1]) != srcChksum)
                             return null;
                     }
-                    // When the checksum bytes have not all arrived, the check is skipped and a
-                    // truncated slice is still returned.
+                    else
+                        return null;
+                    // The checksum bytes have all arrived and passed the check.
                     return ascii.Skip(index4head).Take(CHKSUMEnd + 2 - index4head).ToArray();
                 }
             }
