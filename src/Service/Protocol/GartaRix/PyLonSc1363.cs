@@ -109,8 +109,8 @@ namespace BmsApplication.Service.Protocol.GartaRix
         #region SM response handle
 
         /// <summary>
-        /// Returns false only when the header cannot be parsed. An error RTN code is logged and the
-        /// buffer is cleared, yet the method still returns true.
+        /// Returns false when the header cannot be parsed. An error RTN code is logged, the buffer
+        /// is cleared and false is returned.
         /// </summary>
         public static bool CheckRtn(byte[] protocol1633Rx, byte[] SM_response)
         {
@@ -152,7 +152,7 @@ namespace BmsApplication.Service.Protocol.GartaRix
                     break;
             }
             ProtocolTxRx.BufferClear();
-            return true;
+            return false;
         }
 
         /// <summary>

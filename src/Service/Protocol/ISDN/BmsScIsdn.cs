@@ -85,9 +85,8 @@ namespace BmsApplication.Service.Protocol.ISDN
         }
 
         /// <summary>
-        /// Returns false only when the header cannot be read. CID2 is compared as an unpadded hex
-        /// string, so 0x02 arrives as "2". Every error code is logged, and the method still returns
-        /// true after that.
+        /// Returns false when the header cannot be read. CID2 is compared as an unpadded hex
+        /// string, so 0x02 arrives as "2". Every error code is logged and returns false.
         /// </summary>
         public static bool CheckRtn(byte[] SM_response)
         {
@@ -114,7 +113,7 @@ namespace BmsApplication.Service.Protocol.ISDN
                     break;
             }
 
-            return true;
+            return false;
         }
     }
 }
