@@ -142,11 +142,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         /// <returns></returns>
         public List<string> _Collect_Product_Barcode_List(byte[] rep, int startIndex, int lenth)
         {
-            // One string per loop step, each built from two consecutive bytes starting at
-            // startIndex + i. Example: startIndex 32 with lenth 2 reads (32, 33) then (33, 34).
-            // Reads up to rep[startIndex + lenth], so rep must extend one byte past the range.
+            // One string per two-byte step, each built from the pair at startIndex + i. Example:
+            // startIndex 32 with lenth 4 reads (32, 33) then (34, 35).
             List<string> product_barcode_list = new List<string>();
-            for (int i = 0; i < lenth; i++) {
+            for (int i = 0; i < lenth; i += 2) {
                 product_barcode_list.Add(ConvertUtil.Hex8toString(rep[startIndex + i], rep[startIndex + 1 + i]));
             }
             return product_barcode_list;
@@ -161,10 +160,9 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         /// <returns></returns>
         public List<string> _Collect_BMS_Barcode_List(byte[] rep, int startIndex, int lenth)
         {
-            // Same two-byte window per step as the product barcode list. startIndex + lenth must
-            // still be a valid index.
+            // Same two-byte step as the product barcode list.
             List<string> BMS_barcode_list = new List<string>();
-            for (int i = 0; i < lenth; i++) {
+            for (int i = 0; i < lenth; i += 2) {
                 BMS_barcode_list.Add(ConvertUtil.Hex8toString(rep[startIndex + i], rep[startIndex + 1 + i]));
             }
             return BMS_barcode_list;

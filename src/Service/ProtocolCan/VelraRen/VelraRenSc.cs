@@ -83,8 +83,8 @@ namespace BmsApplication.Service.ProtocolCan.VelraRen
         }
 
         /// <summary>
-        /// Stores the parsed values in VelraRenModel as a side effect. Every path returns false,
-        /// including frames that parsed correctly.
+        /// Stores the parsed values in VelraRenModel as a side effect. Returns true for a known
+        /// frame that parsed, false for an unknown or failed one.
         /// </summary>
         public static bool CheckFrame(VelraRenModel.ID_BMS_Enum Bms2Pc, byte[] data, int dataLen)
         {
@@ -94,10 +94,10 @@ namespace BmsApplication.Service.ProtocolCan.VelraRen
                 {
                     case VelraRenModel.ID_BMS_Enum.BMSSentVoltageAndSoc:
                         BMSSentVoltageAndSoc(data, dataLen);
-                        break;
+                        return true;
                     case VelraRenModel.ID_BMS_Enum.BMSSentStatusAndCfg:
                         BMSSentStatusAndCfg(data, dataLen);
-                        break;
+                        return true;
                     default:
                         return false;
                 }
