@@ -93,12 +93,12 @@ namespace BmsApplication.Model
             byte[] readBytes = new byte[dataLen];
             try
             {
-                _serialPort.Read(readBytes, 0, dataLen);
-
+                dataLen = _serialPort.Read(readBytes, 0, dataLen);
+                Array.Resize(ref readBytes, dataLen);
             }
             catch (Exception)
             {
-
+                return;
             }
             args.receivedBytes = readBytes;
             if (ComReceiveDataEvent != null)
@@ -139,7 +139,7 @@ namespace BmsApplication.Model
                 // Each byte becomes two uppercase hex digits and a space, e.g. {0x0A, 0xFF} gives
                 // "0A FF ".
                 String msg = "";
-                for(int i=0;i< bytes.Length; i++)
+                for(int i=offset;i< offset + len; i++)
                 {
                     msg += bytes[i].ToString("X2") +" ";
                 }
@@ -157,7 +157,7 @@ namespace BmsApplication.Model
         {
             if (_serialPort.IsOpen == true)
             {
-                Close();
+                CloseSpThread();
             }
             if (baudRate == null || portName == null || baudRate == null || dataBits == null)
             {

@@ -80,6 +80,17 @@ namespace BmsApplication.Tests
             Assert.False(SerialService.GetInstance().IsOpen());
         }
 
+        /// <summary>Open on the open port (as BaudRateChange does when its close is slow) reopens it at the new rate.</summary>
+        [Fact]
+        public void OpenOnTheOpenPortReopensItAtTheNewRate()
+        {
+            Assert.Contains("SerialOpenSuccess", Ask("openSerialPort", HostEnd, "9600"));
+            Assert.True(SerialService.GetInstance().OpenSerialPort(HostEnd, "19200", "8", "1", "None", "None"));
+            Thread.Sleep(300);
+            Assert.True(SerialService.GetInstance().IsOpen());
+            Assert.Equal("19200", SerialService.GetInstance().SerialBaudRate());
+        }
+
         [Fact]
         public void OpenOnAMissingPortFails()
         {
