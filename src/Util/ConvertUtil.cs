@@ -437,7 +437,7 @@ namespace BmsApplication.Util
         /// <returns></returns>
         public static int Hex8toInt10_SIGN(byte hexHigh, byte hexLow)
         {
-            return (~Hex8toUint10(hexLow, hexHigh) | 0x8000) + 1;
+            return (~Hex8toUint10(hexHigh, hexLow) | 0x8000) + 1;
         }
 
         static private byte[] FromHex(string hex)
