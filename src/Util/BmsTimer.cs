@@ -48,7 +48,7 @@ namespace BmsApplication.Util
             }
             else
             {
-                _exitProgramTimer.Dispose();
+                _exitProgramTimer?.Dispose();
                 _exitProgramTimer = null;
             }
         }

@@ -43,6 +43,10 @@ namespace BmsApplication.Util
         public static MutiPackCommonModel FromInfoObj(String jsonStr)
         {
             MutiPackCommonModel obj = FromJSON<MutiPackCommonModel>(jsonStr);
+            if (obj == null)
+            {
+                return null;
+            }
             Dictionary<String, Object> tempDic = new Dictionary<string, object>();
             foreach (String key in obj.Pasks.Keys)
             {

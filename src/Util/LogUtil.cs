@@ -38,8 +38,8 @@ namespace BmsApplication.Util
                         // reuse the cached one.
                         LogDic.Add(name, log4net.LogManager.GetLogger(name));
                     }
+                    return LogDic[name];
                 }
-                return LogDic[name];
             }
             catch
             {
