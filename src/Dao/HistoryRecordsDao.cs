@@ -202,7 +202,8 @@ namespace BmsApplication.Dao
 
         public bool SaveOne(Protocol42Model entity)
         {
-            return SaveOne(HistoryRecordsModel.Transfer(entity));
+            HistoryRecordsModel record = HistoryRecordsModel.Transfer(entity);
+            return record != null && SaveOne(record);
         }
 
         /// <summary>

@@ -268,13 +268,12 @@ namespace BmsApplication.Model
 
         /// <summary>
         /// Copies one decoded reading into a new record. The conversions run in order inside one
-        /// try block. If one throws, the error is logged and the record is returned with every
-        /// later field still at its default (0 or null), so a partly filled record looks like a
-        /// reading of zeros.
+        /// try block. If one throws, the error is logged and null is returned, so a partly filled
+        /// record is never stored as a reading.
         /// </summary>
         public static HistoryRecordsModel Transfer(Protocol42Model bms42)
         {
-            // Created before the try so the catch path still has a record to return.
+            // Created before the try; the catch path returns null instead of it.
             var historyRecordsModel = new HistoryRecordsModel();
             try
             {
@@ -320,9 +319,9 @@ namespace BmsApplication.Model
             }
             catch (Exception ex)
             {
-                // The exception is logged and not rethrown, so a conversion failure never reaches
-                // the caller of Transfer.
+                // The exception is logged and not rethrown; the caller gets null instead.
                 LogUtil.GetLogInstance(typeof(HistoryRecordsModel)).Error(ex.Message);
+                return null;
             }
 
             return historyRecordsModel;
