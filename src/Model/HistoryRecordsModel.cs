@@ -282,24 +282,24 @@ namespace BmsApplication.Model
                 // layout sorts correctly as a plain string.
                 historyRecordsModel.Time = Convert.ToString(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo)); //提取系统时间
                 // Convert.ToDecimal returns 0 for a null source, so a missing value is stored as 0
-                // rather than failing.
-                historyRecordsModel.TOT_Vs = Convert.ToDecimal(bms42.TOT_Vs); //总电压
-                historyRecordsModel.TOT_C = Convert.ToDecimal(bms42.TOT_C); //实时电流
-                historyRecordsModel.SOC = Convert.ToDecimal(bms42.SOC); //电池容量
-                historyRecordsModel.SOH = Convert.ToDecimal(bms42.SOH); //健康状态
-                historyRecordsModel.full_CAP = Convert.ToDecimal(bms42.full_CAP); //累计充电容量
-                historyRecordsModel.remaining_CAP = Convert.ToDecimal(bms42.remaining_CAP); //剩余容量
+                // rather than failing. The text is read with the '.' Bms42Service writes it with.
+                historyRecordsModel.TOT_Vs = Convert.ToDecimal(bms42.TOT_Vs, CultureInfo.InvariantCulture); //总电压
+                historyRecordsModel.TOT_C = Convert.ToDecimal(bms42.TOT_C, CultureInfo.InvariantCulture); //实时电流
+                historyRecordsModel.SOC = Convert.ToDecimal(bms42.SOC, CultureInfo.InvariantCulture); //电池容量
+                historyRecordsModel.SOH = Convert.ToDecimal(bms42.SOH, CultureInfo.InvariantCulture); //健康状态
+                historyRecordsModel.full_CAP = Convert.ToDecimal(bms42.full_CAP, CultureInfo.InvariantCulture); //累计充电容量
+                historyRecordsModel.remaining_CAP = Convert.ToDecimal(bms42.remaining_CAP, CultureInfo.InvariantCulture); //剩余容量
                 // Going through decimal lets fractional text such as "0.339" convert.
                 // Convert.ToInt32(decimal) then rounds half to even, so 0.339 becomes 0, 2.5
                 // becomes 2 and 3.5 becomes 4.
-                historyRecordsModel.Cycles = Convert.ToInt32(Convert.ToDecimal(bms42.Cycles)); //循环次数
+                historyRecordsModel.Cycles = Convert.ToInt32(Convert.ToDecimal(bms42.Cycles, CultureInfo.InvariantCulture)); //循环次数
                 historyRecordsModel.TOT_TEMPs = Convert.ToInt32(bms42.TOT_TEMPs); //温度传感器数量
                 // Lists are stored as JSON array text. A null list is stored as the four-character
                 // text "null", not as an empty string or null.
                 historyRecordsModel.TEMP_list = Convert.ToString(Newtonsoft.Json.JsonConvert.SerializeObject(bms42.TEMP_list)); //温度传感器数据
-                historyRecordsModel.ENV_TEMP = Convert.ToDecimal(bms42.ENV_TEMP); //NTC1-环境温度	
-                historyRecordsModel.pack_TEMP = Convert.ToDecimal(bms42.pack_TEMP); //NTC2-电芯温度	
-                historyRecordsModel.MOS_TEMP = Convert.ToDecimal(bms42.MOS_TEMP); //NTC3-MOS温度	
+                historyRecordsModel.ENV_TEMP = Convert.ToDecimal(bms42.ENV_TEMP, CultureInfo.InvariantCulture); //NTC1-环境温度	
+                historyRecordsModel.pack_TEMP = Convert.ToDecimal(bms42.pack_TEMP, CultureInfo.InvariantCulture); //NTC2-电芯温度	
+                historyRecordsModel.MOS_TEMP = Convert.ToDecimal(bms42.MOS_TEMP, CultureInfo.InvariantCulture); //NTC3-MOS温度	
                 historyRecordsModel.Cid2 = Convert.ToString(bms42.Cid2); //Cid2
                 // Fixed at 1 regardless of the source reading.
                 historyRecordsModel.pack = Convert.ToInt32(1);

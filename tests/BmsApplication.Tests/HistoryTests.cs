@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
 using BmsApplication.Dao;
 using BmsApplication.Model;
 using BmsApplication.Service;
@@ -75,6 +76,28 @@ namespace BmsApplication.Tests
             var rows = Dao.QueryList(At(start), At(end), page, size);
             Assert.Equal(expected, string.Join(",", rows.Select(r => r.Cycles)));
             Assert.Equal(total, Dao.Count(At(start), At(end)));
+        }
+
+        /// <summary>
+        /// A decoded reading (its numbers written as Bms42Service writes them, with a '.') is saved
+        /// as Bms42Service saves it, on a PC whose culture writes decimals with a ','.
+        /// </summary>
+        [Fact]
+        public void AReadingKeepsItsNumbersUnderACommaDecimalCulture()
+        {
+            Dao.Delete(null, null);
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(Dao.SaveOne(new Protocol42Model { Cid2 = "42", TOT_Vs = "53.84", TOT_C = "-1.50", Cycles = "12.0", ENV_TEMP = "27.2" }));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            var row = Dao.QueryList(At(-1), At(1), 1, 0).Single();
+            Assert.Equal((53.84m, -1.50m, 12, 27.2m), (row.TOT_Vs, row.TOT_C, row.Cycles, row.ENV_TEMP));
         }
 
         [Fact]
