@@ -63,9 +63,6 @@ namespace BmsApplication
                         {
                             logger.Info("Sent success");
                         }
-                        // Cleared only on success, so after a failure the old text stays in place
-                        // until the next message.
-                        WebService.webRecData = "";
 
                     }
                     else

@@ -45,6 +45,8 @@ namespace BmsApplication.Service
 
         private static string receivedProtocol = null;
 
+        private static readonly AutoResetEvent webRecDataFree = new AutoResetEvent(true);
+
         private DirectoryInfo executablePath = new DirectoryInfo(System.Windows.Forms.Application.ExecutablePath + @"..\..\");
         private static SqliteService _sqliteService;
 
@@ -296,6 +298,9 @@ namespace BmsApplication.Service
 
         public int WebSocketProcess(string data)
         {
+            // The command is taken: its slot is free for the next one.
+            webRecData = "";
+            webRecDataFree.Set();
             if (data == "")
             {
                 return 1;
@@ -900,6 +905,7 @@ namespace BmsApplication.Service
             }
             else
             {
+                webRecDataFree.WaitOne();
                 webRecData = e.Data;
                 try {
                     logger.Info(webRecData);
