@@ -368,6 +368,7 @@ namespace BmsApplication.Service.Protocol.GartaRix
             byte[] _tempHexArr = { rep[beforeIndex], rep[afterIndex] };
             int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(_tempHexArr[0], _tempHexArr[1]), 16);
             CStatus cStatus = Protocol42Model.GetInstance()._C_status_list;
+            ClearCStatusList();
             cStatus.charging = (c[0] == 1) ? true : false;
             cStatus.discharging = (c[1] == 1) ? true : false;
             cStatus.CHG_OC_PROT = (c[2] == 1) ? true : false;
@@ -381,9 +382,8 @@ namespace BmsApplication.Service.Protocol.GartaRix
             cStatus.C_multiplier = 0;
             cStatus.C_limit = (c[11] == 1) ? true : false;
             // Elements 14, 13 and 12 form a 3-bit state from 0 to 7. For example, bits 1, 0, 0
-            // give 4, which is no load. The five state flags are cleared first, so an older state
-            // does not stay set alongside the new one; values 5 to 7 leave them all false.
-            cStatus.DISCH_status = cStatus.CHG_status = cStatus.load_online_status = cStatus.CHG_online_status = cStatus.no_load_status = false;
+            // give 4, which is no load. ClearCStatusList above cleared the five state flags, so an
+            // older state does not stay set alongside the new one; values 5 to 7 leave them all false.
             switch ((int)(c[14] * 2 * 2 + c[13] * 2 + c[12]))
             {
                 case 0:

@@ -1,5 +1,6 @@
 using BmsApplication.Dao;
 using BmsApplication.Model;
+using BmsApplication.Service.Protocol.GartaRix;
 using BmsApplication.Util;
 using log4net;
 using System;
@@ -372,6 +373,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
                     ConvertUtil.Hex8toUint10(value[0],
                         value[1]), 16);
             var _C_status_list = Protocol42Model.GetInstance()._C_status_list;
+            GartaRix_42Service.ClearCStatusList();
 
             _C_status_list.charging = status[0] == 1;
             _C_status_list.discharging = status[1] == 1;
@@ -388,9 +390,8 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             _C_status_list.C_limit = status[11] == 1;
 
             // Bits 12 to 14 form a 3-bit code. The model object is shared, so every direction
-            // flag is cleared first; values 5 to 7 match no case and leave them all false.
+            // flag was cleared above; values 5 to 7 match no case and leave them all false.
             var binaryDirection = status[14] * 4 + status[13] * 2 + status[12];
-            _C_status_list.DISCH_status = _C_status_list.CHG_status = _C_status_list.load_online_status = _C_status_list.CHG_online_status = _C_status_list.no_load_status = false;
             switch (binaryDirection)
             {
                 case 0:
