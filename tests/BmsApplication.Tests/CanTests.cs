@@ -15,7 +15,8 @@ using Xunit;
 namespace BmsApplication.Tests
 {
     /// <summary>
-    /// Jobs 7, 9 over CAN and 16: the PCAN/GCAN adapter stand-ins and the BMS stand-in on their bus.
+    /// CAN adapters, 1363 reads over CAN and CAN receive: the PCAN/GCAN adapter stand-ins and the BMS
+    /// stand-in on their bus.
     /// </summary>
     [Collection("serial")]
     public class CanTests
@@ -44,7 +45,7 @@ namespace BmsApplication.Tests
         [Theory]
         [InlineData("PCAN")]
         [InlineData("GCAN")]
-        public void Job7_ListedAdapterOpensWakesTheBmsAndCloses(string vendor)
+        public void ListedAdapterOpensWakesTheBmsAndCloses(string vendor)
         {
             TestHost.Clear();
             TestHost.Send("{\"Protocol\":\"getAllSerials\"}");
@@ -65,7 +66,7 @@ namespace BmsApplication.Tests
         }
 
         [Fact]
-        public void Job9_1363ReadOverCanGoesOutInSegmentsAndItsReplyIsParsed()
+        public void Read1363OverCanGoesOutInSegmentsAndItsReplyIsParsed()
         {
             // 0x47 INFO: 25 bytes of limits, product barcode (20), BMS barcode (20)
             string info = new string('1', 50) + BitConverter.ToString(Encoding.ASCII.GetBytes("PRODUCT-BARCODE-0001BMS-BARCODE-00000001")).Replace("-", "");
@@ -105,7 +106,7 @@ namespace BmsApplication.Tests
         }
 
         [Fact]
-        public void Job16_ReplySplitOverPollsIsJoinedAndALostSegmentDropsIt()
+        public void ReplySplitOverPollsIsJoinedAndALostSegmentDropsIt()
         {
             Assert.Contains("SerialOpenSuccess", Open(Pcan));
             try
@@ -136,7 +137,7 @@ namespace BmsApplication.Tests
         }
 
         [Fact]
-        public void Job16_UpgradeAndVelraRenIdsGoToTheirHandlers()
+        public void UpgradeAndVelraRenIdsGoToTheirHandlers()
         {
             Assert.Contains("SerialOpenSuccess", Open(Pcan));
             try

@@ -11,7 +11,7 @@ using Xunit;
 namespace BmsApplication.Tests
 {
     /// <summary>
-    /// Job 14 (QueryHistory / DeleteHistory through WebService) and the paging and time filters of
+    /// History (QueryHistory / DeleteHistory through WebService) and the paging and time filters of
     /// HistoryRecordsDao on DataBase/data.db. Rows are saved through HistoryRecordsDao, since the
     /// program saves them only when not on Unix.
     /// </summary>
@@ -42,7 +42,7 @@ namespace BmsApplication.Tests
             "\",\"Page\":1,\"Size\":20}";
 
         [Fact]
-        public void Job14_QueryHistoryBroadcastsRowsWithTotalAndDeleteHistoryRemovesThem()
+        public void QueryHistoryBroadcastsRowsWithTotalAndDeleteHistoryRemovesThem()
         {
             Rows(-1, -2);
             TestHost.Clear();

@@ -11,7 +11,7 @@ using Xunit;
 namespace BmsApplication.Tests
 {
     /// <summary>
-    /// Jobs 9-13: a command sent to WebSocketProcess puts its frame on the serial line (read on the
+    /// The protocol commands: a command sent to WebSocketProcess puts its frame on the serial line (read on the
     /// device end of the stand-in line), and a reply fed where the transport delivers bytes ends in
     /// the broadcast of the parsed model. Needs the serial line stand-in (stubs/serial/with-line.sh).
     /// </summary>

@@ -13,7 +13,7 @@ using Xunit;
 namespace BmsApplication.Tests
 {
     /// <summary>
-    /// Job 6 (serial port) and the serial side of job 9, on the serial line stand-in: run under
+    /// The serial port commands and the serial side of the 1363 reads, on the serial line stand-in: run under
     /// stubs/serial/with-line.sh, which starts the pty pair (program end HostEnd, device end DevEnd)
     /// and preloads the modem-line shim that Mono's SerialPort needs on a pty.
     /// </summary>

@@ -42,7 +42,7 @@ namespace BmsApplication.Tests
         /// <summary>Drops what the client has received so far.</summary>
         public static void Clear()
         {
-            var c = Client;
+            _ = Client;
             while (Received.TryTake(out _)) { }
         }
 

@@ -13,7 +13,7 @@ using Xunit;
 namespace BmsApplication.Tests
 {
     /// <summary>
-    /// Job 15, firmware upgrade: a 2500-byte file (3 packs of 1024, the last padded with 0xFF) sent
+    /// Firmware upgrade: a 2500-byte file (3 packs of 1024, the last padded with 0xFF) sent
     /// over CAN to the BMS stand-in and over the serial line stand-in (run the tests through
     /// stubs/serial/with-line.sh), whose replies the test gives to the receive path; and protocol 1
     /// over serial with files of whole packs.
