@@ -203,8 +203,8 @@ namespace BmsApplication.Model
         {
             // The close runs on a new thread so the caller is not blocked; ComCloseEvent fires on
             // that thread, not the caller's.
-            Thread CloseSpThread = new Thread(new ThreadStart(this.CloseSpThread));
-            CloseSpThread.Start();
+            Thread closeThread = new Thread(new ThreadStart(this.CloseSpThread));
+            closeThread.Start();
         }
 
         private void CloseSpThread()

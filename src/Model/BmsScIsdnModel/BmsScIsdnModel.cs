@@ -155,25 +155,21 @@ namespace BmsApplication.Model.BmsScIsdnModel
 
 
         // 单例
-        private static volatile Protocol02Model _protocol01Model;
-        /// <summary>
-        /// The field name is reused from the first protocol class, but it is private to this class
-        /// and holds only a Protocol02Model.
-        /// </summary>
+        private static volatile Protocol02Model _protocol02Model;
         public static Protocol02Model GetInstance()
         {
-            if (_protocol01Model == null)
+            if (_protocol02Model == null)
             {
                 lock (Locker)
                 {
-                    if (_protocol01Model == null)
+                    if (_protocol02Model == null)
                     {
-                        _protocol01Model = new Protocol02Model();
+                        _protocol02Model = new Protocol02Model();
                     }
                 }
             }
 
-            return _protocol01Model;
+            return _protocol02Model;
         }
     }
 
