@@ -46,8 +46,8 @@ namespace BmsApplication.Model
 
         public Protocol4BModel()
         {
-            // The record must be created before lines 772 to 774 set its members, or those lines
-            // throw on a null reference.
+            // The record must be created before Bms4BService sets its members, or it throws on a
+            // null reference.
             pack_No_History_Data_List = new Pack_No_History_Data();
             // Only cell_list, alarm_flag_list and PROT_flag_list are created here. TEMP_list,
             // MOS_status and the int lists stay null until a reply fills them.
