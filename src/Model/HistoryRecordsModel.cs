@@ -280,7 +280,7 @@ namespace BmsApplication.Model
                 // Time is the PC clock at conversion, not a device timestamp. The invariant format
                 // keeps the text the same under any UI culture, and the fixed-width year-first
                 // layout sorts correctly as a plain string.
-                historyRecordsModel.Time = Convert.ToString(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo)); //提取系统时间
+                historyRecordsModel.Time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo); //提取系统时间
                 // Convert.ToDecimal returns 0 for a null source, so a missing value is stored as 0
                 // rather than failing. The text is read with the '.' Bms42Service writes it with.
                 historyRecordsModel.TOT_Vs = Convert.ToDecimal(bms42.TOT_Vs, CultureInfo.InvariantCulture); //总电压
@@ -296,24 +296,24 @@ namespace BmsApplication.Model
                 historyRecordsModel.TOT_TEMPs = Convert.ToInt32(bms42.TOT_TEMPs); //温度传感器数量
                 // Lists are stored as JSON array text. A null list is stored as the four-character
                 // text "null", not as an empty string or null.
-                historyRecordsModel.TEMP_list = Convert.ToString(Newtonsoft.Json.JsonConvert.SerializeObject(bms42.TEMP_list)); //温度传感器数据
+                historyRecordsModel.TEMP_list = Newtonsoft.Json.JsonConvert.SerializeObject(bms42.TEMP_list); //温度传感器数据
                 historyRecordsModel.ENV_TEMP = Convert.ToDecimal(bms42.ENV_TEMP, CultureInfo.InvariantCulture); //NTC1-环境温度	
                 historyRecordsModel.pack_TEMP = Convert.ToDecimal(bms42.pack_TEMP, CultureInfo.InvariantCulture); //NTC2-电芯温度	
                 historyRecordsModel.MOS_TEMP = Convert.ToDecimal(bms42.MOS_TEMP, CultureInfo.InvariantCulture); //NTC3-MOS温度	
-                historyRecordsModel.Cid2 = Convert.ToString(bms42.Cid2); //Cid2
+                historyRecordsModel.Cid2 = bms42.Cid2; //Cid2
                 // Fixed at 1 regardless of the source reading.
-                historyRecordsModel.pack = Convert.ToInt32(1);
+                historyRecordsModel.pack = 1;
                 historyRecordsModel.D0WarningFlag = Convert.ToString(bms42.D0WarningFlag);
                 historyRecordsModel.D4SwitchFlag = Convert.ToString(bms42.D4SwitchFlag);
-                historyRecordsModel.pack_inter_RES = Convert.ToString(bms42.pack_inter_RES);
-                historyRecordsModel.user_costum = Convert.ToString(bms42.user_costum); //保留字段
-                historyRecordsModel.OVV_PROT_status_list = Convert.ToString(Newtonsoft.Json.JsonConvert.SerializeObject(bms42.OVV_PROT_status_list)); //单体过压保护
-                historyRecordsModel.UNDV_PROT_status_list = Convert.ToString(Newtonsoft.Json.JsonConvert.SerializeObject(bms42.UNDV_PROT_status_list)); //单体欠压保护
-                historyRecordsModel.high_V_alarm_status_list = Convert.ToString(Newtonsoft.Json.JsonConvert.SerializeObject(bms42.high_V_alarm_status_list)); // 单体过压报警
-                historyRecordsModel.low_V_alarm_status_list = Convert.ToString(Newtonsoft.Json.JsonConvert.SerializeObject(bms42.low_V_alarm_status_list)); // 单体欠压报警
-                historyRecordsModel.balance_status_status_list = Convert.ToString(Newtonsoft.Json.JsonConvert.SerializeObject(bms42.balance_status_status_list)); //均衡
+                historyRecordsModel.pack_inter_RES = bms42.pack_inter_RES;
+                historyRecordsModel.user_costum = bms42.user_costum; //保留字段
+                historyRecordsModel.OVV_PROT_status_list = Newtonsoft.Json.JsonConvert.SerializeObject(bms42.OVV_PROT_status_list); //单体过压保护
+                historyRecordsModel.UNDV_PROT_status_list = Newtonsoft.Json.JsonConvert.SerializeObject(bms42.UNDV_PROT_status_list); //单体欠压保护
+                historyRecordsModel.high_V_alarm_status_list = Newtonsoft.Json.JsonConvert.SerializeObject(bms42.high_V_alarm_status_list); // 单体过压报警
+                historyRecordsModel.low_V_alarm_status_list = Newtonsoft.Json.JsonConvert.SerializeObject(bms42.low_V_alarm_status_list); // 单体欠压报警
+                historyRecordsModel.balance_status_status_list = Newtonsoft.Json.JsonConvert.SerializeObject(bms42.balance_status_status_list); //均衡
                 historyRecordsModel.num_of_cells = Convert.ToInt32(bms42.num_of_cells); //电芯数量
-                historyRecordsModel.cell_list = Convert.ToString(Newtonsoft.Json.JsonConvert.SerializeObject(bms42.cell_list)); //单节电芯电压
+                historyRecordsModel.cell_list = Newtonsoft.Json.JsonConvert.SerializeObject(bms42.cell_list); //单节电芯电压
                 // The raw frame is not kept, so DataLog is always empty for records made here.
                 historyRecordsModel.DataLog = "";
             }

@@ -296,32 +296,25 @@ namespace BmsApplication.Model
         public ProtocolB0Model()
         {
             //功能
-            Function function = new Function();
             // This Function is a separate object from the one made for moduleMfgParams.content
             // below. Writing to one does not change the other.
-            this.function = function;
+            this.function = new Function();
             //开路电压参数
             Module_OCV_param_Function module_OCV_param_Function = new Module_OCV_param_Function();
             module_OCV_param_Function._OCV_cfg = new OCV_cfg();
             OCV_param_Function = module_OCV_param_Function;
             //硬件保护阈
-            Module_HW_PROT_Function module_HW_PROT_Function = new Module_HW_PROT_Function();
-            HW_PROT_Function = module_HW_PROT_Function;
+            HW_PROT_Function = new Module_HW_PROT_Function();
             //MFG参数
-            Module_MFG_params_Function module_MFG_params_Function = new Module_MFG_params_Function();
-            MFG_params_Function = module_MFG_params_Function;
+            MFG_params_Function = new Module_MFG_params_Function();
             //容量和能量参数
-            Module_CAP_params_Function module_CAP_params_Function = new Module_CAP_params_Function();
-            CAP_params_Function = module_CAP_params_Function;
+            CAP_params_Function = new Module_CAP_params_Function();
             //CAN功能
-            Module_CAN_params_Function module_CAN_params_Function = new Module_CAN_params_Function();
-            CAN_params_Function = module_CAN_params_Function;
+            CAN_params_Function = new Module_CAN_params_Function();
             //地址识别功能
-            Module_port_cfg_Function module_port_cfg_Function = new Module_port_cfg_Function();
-            port_cfg_Function = module_port_cfg_Function;
+            port_cfg_Function = new Module_port_cfg_Function();
             //CAN
-            Module_func_en_Function module_func_en_Function = new Module_func_en_Function();
-            func_en_Function = module_func_en_Function;
+            func_en_Function = new Module_func_en_Function();
 
             //终端事先生成的参数类实例化
             ModuleMfgParams moduleMfgParams = new ModuleMfgParams();

@@ -24,7 +24,7 @@ namespace BmsApplication.View
             label1.Text = "0%";
             // The +1 keeps Maximum at least 1, so the percentage in AddProgress never divides by
             // zero, even for an empty file. For example, FileLength 1023 gives Maximum 1024.
-            progressBar1.Maximum = (int)FileOpt.publicParams.FileLength + 1;
+            progressBar1.Maximum = FileOpt.publicParams.FileLength + 1;
             FileOpt.publicParams.ProgressOpened = 1;
         }
 
@@ -66,7 +66,7 @@ namespace BmsApplication.View
         {
             // Load runs once per instance, and a hidden form is shown again for the next file, so
             // Maximum follows the file loaded now.
-            progressBar1.Maximum = (int)FileOpt.publicParams.FileLength + 1;
+            progressBar1.Maximum = FileOpt.publicParams.FileLength + 1;
             // Clamping the shared offset keeps the Value assignment within Maximum, which
             // ProgressBar requires.
             if (UpGradeModel.Param.offset >= progressBar1.Maximum)

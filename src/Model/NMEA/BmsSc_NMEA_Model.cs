@@ -135,8 +135,7 @@ namespace BmsApplication.Model.NMEA
         /// </summary>
         public NMEA_GPINF_Model()
         {
-            Response rs = new Response();
-            response = rs;
+            response = new Response();
         } 
     }
 }
