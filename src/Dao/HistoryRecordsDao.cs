@@ -59,14 +59,14 @@ namespace BmsApplication.Dao
         /// </summary>
         static HistoryRecordsDao()
         {
-            if (false == File.Exists(DataBasePath))
+            if (!File.Exists(DataBasePath))
             {
                 Directory.CreateDirectory(DbDir);
                 SQLiteConnection.CreateFile(DataBasePath);
             }
 
             SQLiteUtil<HistoryRecordsModel>.Initial(DataBasePath);
-            if (false == SQLiteUtil<HistoryRecordsModel>.ExistTable(TableName))
+            if (!SQLiteUtil<HistoryRecordsModel>.ExistTable(TableName))
             {
                 SQLiteUtil<HistoryRecordsModel>.ExecuteDDLSql(@"
                     CREATE TABLE HistoryRecords (

@@ -110,7 +110,7 @@ namespace BmsApplication.Model
         {
             // A closed port triggers Close, which raises ComCloseEvent from its own thread, and
             // this call returns false.
-            if (_serialPort.IsOpen == false)
+            if (!_serialPort.IsOpen)
             {
                 Close();
                 return false;
@@ -127,7 +127,7 @@ namespace BmsApplication.Model
         }
         public Boolean Send(byte[] bytes, int offset, int len)
         {
-            if (_serialPort.IsOpen == false)
+            if (!_serialPort.IsOpen)
             {
                 return false;
             }
@@ -155,11 +155,11 @@ namespace BmsApplication.Model
         }
         public bool Open(string portName, string baudRate, string dataBits, string stopBits, string parity, string handshake)
         {
-            if (_serialPort.IsOpen == true)
+            if (_serialPort.IsOpen)
             {
                 CloseSpThread();
             }
-            if (baudRate == null || portName == null || baudRate == null || dataBits == null)
+            if (baudRate == null || portName == null || dataBits == null)
             {
                 return false;
             }
@@ -233,7 +233,7 @@ namespace BmsApplication.Model
 
         public bool IsOpen()
         {
-            if (_serialPort.IsOpen == true)
+            if (_serialPort.IsOpen)
             {
                 return true;
             }

@@ -57,7 +57,7 @@ namespace BmsApplication.Model.Protocol.GartaRix
             cellTempList = new List<byte>();
             status1 = new byte[8];
             status2 = new byte[8];
-            status3 = new byte[8];;
+            status3 = new byte[8];
             status4 = new byte[8];
             status5 = new byte[8];
         }
