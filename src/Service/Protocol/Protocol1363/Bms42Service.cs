@@ -152,129 +152,129 @@ namespace BmsApplication.Service.Protocol.Protocol1363
 
                 protocol42Model.TOT_Vs = getValeAndShift(rep[10], rep[11], 100);
 
-                // num starts on the cell count byte at offset 12. Each later read pre-increments
-                // num, so the read address is always cellNums * 2 + num, which steps over the cell
+                // offset starts on the cell count byte at offset 12. Each later read pre-increments
+                // offset, so the read address is always cellNums * 2 + offset, which steps over the cell
                 // voltage block.
-                int num = 12;
-                var cellNums = rep[num];
+                int offset = 12;
+                var cellNums = rep[offset];
 
                 protocol42Model.num_of_cells = Convert.ToString(cellNums, 10); //  电芯个数
 
                 // Cell voltages take two bytes each, starting right after the count byte: with 4
                 // cells they are bytes 13 to 20.
-                protocol42Model.cell_list = _CollectCellList(rep, cellNums, num);
+                protocol42Model.cell_list = _CollectCellList(rep, cellNums, offset);
 
-                // Both arguments pre-increment num, and C# evaluates arguments left to right, so
+                // Both arguments pre-increment offset, and C# evaluates arguments left to right, so
                 // the high byte comes first, then the low byte. Do not reorder them.
-                protocol42Model.ENV_TEMP = _Parse2String_int_dot1(rep[cellNums * 2 + (++num)],
-                    rep[cellNums * 2 + (++num)],
+                protocol42Model.ENV_TEMP = _Parse2String_int_dot1(rep[cellNums * 2 + (++offset)],
+                    rep[cellNums * 2 + (++offset)],
                     10);
                 protocol42Model.ENV_TEMP = _NTC_Fail(protocol42Model.ENV_TEMP);
-                protocol42Model.pack_TEMP = _Parse2String_int_dot1(rep[cellNums * 2 + (++num)],
-                    rep[cellNums * 2 + (++num)],
+                protocol42Model.pack_TEMP = _Parse2String_int_dot1(rep[cellNums * 2 + (++offset)],
+                    rep[cellNums * 2 + (++offset)],
                     10);
                 protocol42Model.pack_TEMP = _NTC_Fail(protocol42Model.pack_TEMP);
-                protocol42Model.MOS_TEMP = _Parse2String_int_dot1(rep[cellNums * 2 + (++num)],
-                    rep[cellNums * 2 + (++num)],
+                protocol42Model.MOS_TEMP = _Parse2String_int_dot1(rep[cellNums * 2 + (++offset)],
+                    rep[cellNums * 2 + (++offset)],
                     10);
                 protocol42Model.MOS_TEMP = _NTC_Fail(protocol42Model.MOS_TEMP);
-                // With 4 cells, num is 18 here, so the temperature count is read from byte 26.
-                var tempNums = rep[cellNums * 2 + (++num)];
+                // With 4 cells, offset is 18 here, so the temperature count is read from byte 26.
+                var tempNums = rep[cellNums * 2 + (++offset)];
 
                 protocol42Model.TOT_TEMPs = Convert.ToString(tempNums, 10);
                 //  核心板温度个数
-                var tempIndex = cellNums * 2 + num;
+                var tempIndex = cellNums * 2 + offset;
                 protocol42Model.TEMP_list = _GetTEMPList(rep, tempNums, tempIndex);
 
                 // Skips the temperature block so that current follows it. With 4 cells and 2
-                // temperatures, num becomes 22 and current is read from bytes 31 and 32.
-                num += tempNums * 2;
+                // temperatures, offset becomes 22 and current is read from bytes 31 and 32.
+                offset += tempNums * 2;
 
                 // Current is signed: a raw 0xFF38 is -200, shown as "-2.00".
-                protocol42Model.TOT_C = _Parse2String_int_dot2(rep[cellNums * 2 + (++num)],
-                    rep[cellNums * 2 + (++num)],
+                protocol42Model.TOT_C = _Parse2String_int_dot2(rep[cellNums * 2 + (++offset)],
+                    rep[cellNums * 2 + (++offset)],
                     100);
-                protocol42Model.pack_inter_RES = _Parse2String_uint_dot1(rep[cellNums * 2 + (++num)],
-                    rep[cellNums * 2 + (++num)],
+                protocol42Model.pack_inter_RES = _Parse2String_uint_dot1(rep[cellNums * 2 + (++offset)],
+                    rep[cellNums * 2 + (++offset)],
                     10);
-                protocol42Model.SOH = _Parse2String_uint_dot0(rep[cellNums * 2 + (++num)],
-                    rep[cellNums * 2 + (++num)],
+                protocol42Model.SOH = _Parse2String_uint_dot0(rep[cellNums * 2 + (++offset)],
+                    rep[cellNums * 2 + (++offset)],
                     1);
 
-                // A single byte, not a pair, so num moves forward by one here.
-                protocol42Model.user_costum = Convert.ToString(rep[cellNums * 2 + (++num)], 10);
+                // A single byte, not a pair, so offset moves forward by one here.
+                protocol42Model.user_costum = Convert.ToString(rep[cellNums * 2 + (++offset)], 10);
 
-                protocol42Model.full_CAP = _Parse2String_uint_dot2(rep[cellNums * 2 + (++num)],
-                    rep[cellNums * 2 + (++num)],
+                protocol42Model.full_CAP = _Parse2String_uint_dot2(rep[cellNums * 2 + (++offset)],
+                    rep[cellNums * 2 + (++offset)],
                     100);
-                protocol42Model.remaining_CAP = _Parse2String_uint_dot2(rep[cellNums * 2 + (++num)],
-                    rep[cellNums * 2 + (++num)],
+                protocol42Model.remaining_CAP = _Parse2String_uint_dot2(rep[cellNums * 2 + (++offset)],
+                    rep[cellNums * 2 + (++offset)],
                     100);
                 // Cycle count, read unsigned with shift 1 and one decimal, so 120 shows as
                 // "120.0".
-                protocol42Model.Cycles = _Parse2String_uint_dot1(rep[cellNums * 2 + (++num)],
-                    rep[cellNums * 2 + (++num)], 1);
+                protocol42Model.Cycles = _Parse2String_uint_dot1(rep[cellNums * 2 + (++offset)],
+                    rep[cellNums * 2 + (++offset)], 1);
 
                 // 电芯电压值状态
-                protocol42Model._V_status_list = _GetVStatusList(rep, cellNums * 2 + (++num),
-                    cellNums * 2 + (++num));
+                protocol42Model._V_status_list = _GetVStatusList(rep, cellNums * 2 + (++offset),
+                    cellNums * 2 + (++offset));
                 // 电流状态
-                protocol42Model._C_status_list = _GetCStatusList(rep, cellNums * 2 + (++num),
-                    cellNums * 2 + (++num));
+                protocol42Model._C_status_list = _GetCStatusList(rep, cellNums * 2 + (++offset),
+                    cellNums * 2 + (++offset));
                 // 温度状态
-                protocol42Model._TEMP_status_list = GetTempStatusList(rep, cellNums * 2 + (++num),
-                    cellNums * 2 + (++num));
+                protocol42Model._TEMP_status_list = GetTempStatusList(rep, cellNums * 2 + (++offset),
+                    cellNums * 2 + (++offset));
                 // 警告状态
-                protocol42Model._warning_status_list = GetWarningStatusList(rep, cellNums * 2 + (++num),
-                    cellNums * 2 + (++num));
+                protocol42Model._warning_status_list = GetWarningStatusList(rep, cellNums * 2 + (++offset),
+                    cellNums * 2 + (++offset));
                 // FET状态
-                protocol42Model._FET_status_list = GetFETStatusList(rep, cellNums * 2 + (++num),
-                    cellNums * 2 + (++num));
+                protocol42Model._FET_status_list = GetFETStatusList(rep, cellNums * 2 + (++offset),
+                    cellNums * 2 + (++offset));
 
                 // Each per-cell status list takes two bytes. The five low-word lists come first,
                 // then the five high-word lists are appended in a different order: balance, OVV,
                 // UNDV, high, low. Keep this order.
-                protocol42Model.OVV_PROT_status_list = Collect_OVV_PROT_Status_List(rep, cellNums * 2 + (++num),
-                    cellNums * 2 + (++num));
-                protocol42Model.UNDV_PROT_status_list = Collect_UNDV_PROT_status_List(rep, cellNums * 2 + (++num),
-                    cellNums * 2 + (++num));
+                protocol42Model.OVV_PROT_status_list = Collect_OVV_PROT_Status_List(rep, cellNums * 2 + (++offset),
+                    cellNums * 2 + (++offset));
+                protocol42Model.UNDV_PROT_status_list = Collect_UNDV_PROT_status_List(rep, cellNums * 2 + (++offset),
+                    cellNums * 2 + (++offset));
                 protocol42Model.high_V_alarm_status_list = Collect_high_V_alarm_status_List(rep,
-                    cellNums * 2 + (++num),
-                    cellNums * 2 + (++num));
+                    cellNums * 2 + (++offset),
+                    cellNums * 2 + (++offset));
                 protocol42Model.low_V_alarm_status_list = Collect_low_V_alarm_status_List(rep,
-                    cellNums * 2 + (++num),
-                    cellNums * 2 + (++num));
+                    cellNums * 2 + (++offset),
+                    cellNums * 2 + (++offset));
                 protocol42Model.balance_status_status_list = Collect_balance_status_List(rep,
-                    cellNums * 2 + (++num),
-                    cellNums * 2 + (++num));
+                    cellNums * 2 + (++offset),
+                    cellNums * 2 + (++offset));
                 // Appends 16 more flags, so each of the five lists ends with 32 entries.
                 protocol42Model.balance_status_status_list = Collect_balance_status_List_High(
                     protocol42Model.balance_status_status_list,
-                    rep, cellNums * 2 + (++num),
-                    cellNums * 2 + (++num));
+                    rep, cellNums * 2 + (++offset),
+                    cellNums * 2 + (++offset));
                 protocol42Model.OVV_PROT_status_list = Collect_OVV_PROT_Status_List_High(
                     protocol42Model.OVV_PROT_status_list,
-                    rep, cellNums * 2 + (++num),
-                    cellNums * 2 + (++num));
+                    rep, cellNums * 2 + (++offset),
+                    cellNums * 2 + (++offset));
                 protocol42Model.UNDV_PROT_status_list = Collect_UNDV_PROT_status_List_High(
                     protocol42Model.UNDV_PROT_status_list,
-                    rep, cellNums * 2 + (++num),
-                    cellNums * 2 + (++num));
+                    rep, cellNums * 2 + (++offset),
+                    cellNums * 2 + (++offset));
                 protocol42Model.high_V_alarm_status_list = Collect_high_V_alarm_status_List_High(
                     protocol42Model.high_V_alarm_status_list,
                     rep,
-                    cellNums * 2 + (++num),
-                    cellNums * 2 + (++num));
+                    cellNums * 2 + (++offset),
+                    cellNums * 2 + (++offset));
                 protocol42Model.low_V_alarm_status_list = Collect_low_V_alarm_status_List_High(
                     protocol42Model.low_V_alarm_status_list,
-                    rep, cellNums * 2 + (++num),
-                    cellNums * 2 + (++num));
+                    rep, cellNums * 2 + (++offset),
+                    cellNums * 2 + (++offset));
 
                 // 机器状态
-                protocol42Model._machine_status_list = _GetMachineStatusList(rep, cellNums * 2 + (++num));
+                protocol42Model._machine_status_list = _GetMachineStatusList(rep, cellNums * 2 + (++offset));
                 // IO状态
-                protocol42Model._IO_status_list = GetIOStatusList(rep, cellNums * 2 + (++num),
-                    cellNums * 2 + (++num));
+                protocol42Model._IO_status_list = GetIOStatusList(rep, cellNums * 2 + (++offset),
+                    cellNums * 2 + (++offset));
                 // The history store is written only on platforms other than Unix.
                 if (Environment.OSVersion.Platform != PlatformID.Unix)
                 {
@@ -301,14 +301,13 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         }
 
         /// <summary>
-        /// The cellNums parameter holds the temperature count here. Values are signed tenths of a
-        /// degree: 0xFF9C is -100, shown as "-10.0".
+        /// Values are signed tenths of a degree: 0xFF9C is -100, shown as "-10.0".
         /// </summary>
-        public List<string> _GetTEMPList(byte[] rep, int cellNums, int index)
+        public List<string> _GetTEMPList(byte[] rep, int tempNums, int index)
         {
             var list = new List<string>();
             var temp = "";
-            for (var i = 1; i <= cellNums * 2; i += 2)
+            for (var i = 1; i <= tempNums * 2; i += 2)
             {
                 temp = _Parse2String_int_dot1(rep[index + i], rep[index + i + 1], 10);
                 temp = _NTC_Fail(temp);
@@ -747,19 +746,19 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         /// <returns></returns>
         public List<string> CollectCellStatusList(byte[] rep, int beforeIndex, int afterIndex)
         {
-            List<string> cell_OVV_PROT_list = new List<string>();
+            List<string> statusList = new List<string>();
             // The bytes are placed low byte first because BitConverter on little-endian Windows
             // reads them that way. This makes the word big-endian in the reply. Each of the 16
             // bits becomes "0" or "1", one entry per cell.
             var value = new[] { rep[afterIndex], rep[beforeIndex] };
-            var cell_OVV_PROT = BitConverter.ToUInt16(value, 0);
-            int[] _cell_OVV_PROT = ConvertUtil.HexOneSeat(cell_OVV_PROT, 16);
-            for (var j = 0; j < _cell_OVV_PROT.Length; j++)
+            var statusWord = BitConverter.ToUInt16(value, 0);
+            int[] statusBits = ConvertUtil.HexOneSeat(statusWord, 16);
+            for (var j = 0; j < statusBits.Length; j++)
             {
-                cell_OVV_PROT_list.Add(Convert.ToString(_cell_OVV_PROT[j], 10));
+                statusList.Add(Convert.ToString(statusBits[j], 10));
             }
 
-            return cell_OVV_PROT_list;
+            return statusList;
         }
 
         /// <summary>
@@ -774,13 +773,13 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             // The word is decoded the same way as in CollectCellStatusList. The flags are added to
             // the list passed in, which is changed and returned, not copied.
             var value = new[] { rep[afterIndex], rep[beforeIndex] };
-            var cell_OVV_PROT = BitConverter.ToUInt16(value, 0);
-            int[] _cell_OVV_PROT = ConvertUtil.HexOneSeat(cell_OVV_PROT, 16);
+            var statusWord = BitConverter.ToUInt16(value, 0);
+            int[] statusBits = ConvertUtil.HexOneSeat(statusWord, 16);
 
 
-            for (var j = 0; j < _cell_OVV_PROT.Length; j++)
+            for (var j = 0; j < statusBits.Length; j++)
             {
-                list.Add(Convert.ToString(_cell_OVV_PROT[j], 10));
+                list.Add(Convert.ToString(statusBits[j], 10));
             }
 
             return list;

@@ -96,10 +96,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
 
             // Inside that slice, the first byte is the pack count, followed by one status byte per
             // pack.
-            var num = rep[0];
+            var packCount = rep[0];
             runstate.total_pack = rep[0];
 
-            runstate.No_CHG_DISCH_status_list = _CollectCellStatusList(rep.Skip(1).Take(num).ToArray());
+            runstate.No_CHG_DISCH_status_list = _CollectCellStatusList(rep.Skip(1).Take(packCount).ToArray());
 
             return runstate;
         }

@@ -125,23 +125,23 @@ namespace BmsApplication.Service.Protocol.Protocol1363
                 monitor_cells_num = rep[++index]
             };
 
-            var num = no_alarm.monitor_cells_num;
+            var cellCount = no_alarm.monitor_cells_num;
             // index still points at the count byte, so each cell list starts one byte after it.
-            no_alarm.cell_No_CHG_OV_alarm_list = _CollectCellStatusList(rep, index + 1, num);
-            no_alarm.cell_No_DISCH_UNDV_alarm_list = _CollectCellStatusList(rep, index + 1 + num, num);
-            no_alarm.cell_No_fail_alarm_list = _CollectCellStatusList(rep, index + 1 + num * 2, num);
+            no_alarm.cell_No_CHG_OV_alarm_list = _CollectCellStatusList(rep, index + 1, cellCount);
+            no_alarm.cell_No_DISCH_UNDV_alarm_list = _CollectCellStatusList(rep, index + 1 + cellCount, cellCount);
+            no_alarm.cell_No_fail_alarm_list = _CollectCellStatusList(rep, index + 1 + cellCount * 2, cellCount);
 
-            // This skips the count byte, so with num = 4 the temperature count is read from byte
+            // This skips the count byte, so with cellCount = 4 the temperature count is read from byte
             // 29 (17 + 12).
             index += 1;
 
-            no_alarm.monitor_TEMPs_num = rep[index + num * 3];
-            var new_index = index + num * 3;
-            var new_num = no_alarm.monitor_TEMPs_num;
-            // new_index points at the temperature count byte, so these lists also start one byte
+            no_alarm.monitor_TEMPs_num = rep[index + cellCount * 3];
+            var tempCountIndex = index + cellCount * 3;
+            var tempCount = no_alarm.monitor_TEMPs_num;
+            // tempCountIndex points at the temperature count byte, so these lists also start one byte
             // after their count, as the cell lists do.
-            no_alarm.cell_No_H_TEMP_alarm_list = _CollectCellStatusList(rep, new_index + 1, new_num);
-            no_alarm.cell_No_TEMP_Senor_fail_alarm_list = _CollectCellStatusList(rep, new_index + 1 + new_num, new_num);
+            no_alarm.cell_No_H_TEMP_alarm_list = _CollectCellStatusList(rep, tempCountIndex + 1, tempCount);
+            no_alarm.cell_No_TEMP_Senor_fail_alarm_list = _CollectCellStatusList(rep, tempCountIndex + 1 + tempCount, tempCount);
 
             return no_alarm;
         }

@@ -98,11 +98,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             }
             // ArrayList holds boxed bytes, so ToArray(typeof(byte)) is needed to get a byte[] back
             // for Tx.
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, data.ToArray(typeof(byte)) as byte[]);
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, data.ToArray(typeof(byte)) as byte[]);
             // Result and Cid2 are written whether or not Tx succeeds, as the other send methods do.
-            Protocol45Model.GetInstance().Result = flag;
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 // An empty commandType gives an empty string here.
                 Protocol45Model.GetInstance().commandType = ConvertUtil.Bytes2HexString(commandType.Take(1).ToArray());
@@ -133,12 +133,12 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             // Payload is always two bytes: the address repeated as the first data byte, then the
             // operation code. true sends 0x00 and false sends 0x05.
             var operationByte = opt ? Operation["CHG_MOS_OPT"][0] : Operation["CHG_MOS_OPT"][1];
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
             // Result and Cid2 are written whether or not Tx succeeds, so the shared model always
             // reflects the latest charge MOS attempt.
-            Protocol45Model.GetInstance().Result = flag;
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -158,10 +158,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
             // true sends 0xf0 and false sends 0x06, each after the address byte.
             var operationByte = opt ? Operation["DISCH_MOS_OPT"][0] : Operation["DISCH_MOS_OPT"][1];
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -180,10 +180,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
             // true sends 0x01 and false sends 0xf1.
             var operationByte = opt ? Operation["buzzer_OPT"][0] : Operation["buzzer_OPT"][1];
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -201,10 +201,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
             // Single-code operation: there is no on/off choice, so 0x02 is always sent.
             var operationByte = Operation["AI_Intermittent_CHG_OPT"][0];
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -247,10 +247,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
                 default:
                     return null;
             }
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -269,10 +269,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
             // true sends 0x08 and false sends 0x09.
             var operationByte = opt ? Operation["heating_OPT"][0] : Operation["heating_OPT"][1];
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -291,10 +291,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
             // true sends 0x0a and false sends 0x0b.
             var operationByte = opt ? Operation["alarm_LED_OPT"][0] : Operation["alarm_LED_OPT"][1];
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -317,10 +317,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             {
                 return null;
             }
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, opt });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, opt });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -342,10 +342,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             {
                 return null;
             }
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, opt });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, opt });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -368,10 +368,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             {
                 return null;
             }
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, opt });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, opt });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -393,10 +393,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             {
                 return null;
             }
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, opt });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, opt });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -418,10 +418,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             {
                 return null;
             }
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, opt });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, opt });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -444,10 +444,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             {
                 return null;
             }
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, opt });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, opt });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -467,10 +467,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             // The codes in this entry are listed high-then-low: true sends 0x14 and false sends
             // 0x13.
             var operationByte = opt ? Operation["fun_OPT"][0] : Operation["fun_OPT"][1];
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -489,10 +489,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
             // true sends 0x15 and false sends 0x16.
             var operationByte = opt ? Operation["signal_point_1"][0] : Operation["signal_point_1"][1];
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -511,10 +511,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
             // true sends 0x17 and false sends 0x18.
             var operationByte = opt ? Operation["signal_point_2"][0] : Operation["signal_point_2"][1];
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -536,11 +536,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             {
                 return null;
             }
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, opt });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, opt });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
 
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -559,10 +559,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
             // true sends 0x1a and false sends 0x1b.
             var operationByte = opt ? Operation["factory_mode"][0] : Operation["factory_mode"][1];
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -581,10 +581,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
             // true sends 0x1c and false sends 0x1d.
             var operationByte = opt ? Operation["pre_DISCH_MOS_OPT"][0] : Operation["pre_DISCH_MOS_OPT"][1];
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -603,10 +603,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
             // true sends 0x1e and false sends 0x1f.
             var operationByte = opt ? Operation["heating_control_OPT"][0] : Operation["heating_control_OPT"][1];
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -631,11 +631,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             }
             // Six-byte payload: address, the 0x20 balance code, then the four caller bytes in
             // their given order.
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, Operation["balance_OPT"][0], opt[0], opt[1], opt[2], opt[3] });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, Operation["balance_OPT"][0], opt[0], opt[1], opt[2], opt[3] });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
 
-            if (flag)
+            if (result)
             {
                 return "success";
             }
@@ -654,10 +654,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
             // true sends 0x21 and false sends 0x22.
             var operationByte = opt ? Operation["yi_xian_tong_OPT"][0] : Operation["yi_xian_tong_OPT"][1];
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
-            Protocol45Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new byte[] { adr, operationByte });
+            Protocol45Model.GetInstance().Result = result;
             Protocol45Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }

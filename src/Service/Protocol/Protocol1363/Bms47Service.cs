@@ -58,10 +58,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
             // The request payload is the command group alone. Result and Cid2 are stored even when
             // Tx fails.
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new[] { commandGroup });
-            Protocol47Model.GetInstance().Result = flag;
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, new[] { commandGroup });
+            Protocol47Model.GetInstance().Result = result;
             Protocol47Model.GetInstance().Cid2 = ConvertUtil.Bytes2HexString(cid2);
-            if (flag)
+            if (result)
             {
                 return "success";
             }

@@ -87,30 +87,30 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         /// </summary>
         private static string _alarmFlag(uint input)
         {
-            Model.Protocol4BModel.Pack_No_History_Data protocol4BModel = Model.Protocol4BModel.GetInstance().pack_No_History_Data_List;
+            Model.Protocol4BModel.Pack_No_History_Data historyData = Model.Protocol4BModel.GetInstance().pack_No_History_Data_List;
             string result = "";
-            protocol4BModel.alarm_flag_list.cell_OVV_alarm = ConvertUtil.isBit(input, 0);
-            protocol4BModel.alarm_flag_list.cell_UNDV_alarm = ConvertUtil.isBit(input, 1);
-            protocol4BModel.alarm_flag_list.cell_abnormal = ConvertUtil.isBit(input, 2);
-            protocol4BModel.alarm_flag_list.V_DIF_OH = ConvertUtil.isBit(input, 3);
-            protocol4BModel.alarm_flag_list.accumulated_O_TOT_V = ConvertUtil.isBit(input, 4);
-            protocol4BModel.alarm_flag_list.accumulated_UND_TOT_V = ConvertUtil.isBit(input, 5);
-            protocol4BModel.alarm_flag_list.ENV_O_TEMP = ConvertUtil.isBit(input, 6);
-            protocol4BModel.alarm_flag_list.ENV_UND_TEMP = ConvertUtil.isBit(input, 7);
-            protocol4BModel.alarm_flag_list.MOS_O_TEMP = ConvertUtil.isBit(input, 8);
-            protocol4BModel.alarm_flag_list.MOS_UND_TEMP = ConvertUtil.isBit(input, 9);
-            protocol4BModel.alarm_flag_list.CHG_O_TEMP = ConvertUtil.isBit(input, 10);
-            protocol4BModel.alarm_flag_list.CHG_UND_TEMP = ConvertUtil.isBit(input, 11);
-            protocol4BModel.alarm_flag_list.DISCH_O_TEMP = ConvertUtil.isBit(input, 12);
-            protocol4BModel.alarm_flag_list.DISCH_UND_TEMP = ConvertUtil.isBit(input, 13);
-            protocol4BModel.alarm_flag_list.TEMP_DIF_OH = ConvertUtil.isBit(input, 14);
-            protocol4BModel.alarm_flag_list.CHG_MOS_fail = ConvertUtil.isBit(input, 15);
-            protocol4BModel.alarm_flag_list.DISCH_MOS_fail = ConvertUtil.isBit(input, 16);
-            protocol4BModel.alarm_flag_list.CHG_OC = ConvertUtil.isBit(input, 17);
-            protocol4BModel.alarm_flag_list.DISCH_OC = ConvertUtil.isBit(input, 18);
-            protocol4BModel.alarm_flag_list.CHG_CAB_communication = ConvertUtil.isBit(input, 19);
-            protocol4BModel.alarm_flag_list.GPRS_communication = ConvertUtil.isBit(input, 20);
-            protocol4BModel.alarm_flag_list.fire_alarm = ConvertUtil.isBit(input, 21);
+            historyData.alarm_flag_list.cell_OVV_alarm = ConvertUtil.isBit(input, 0);
+            historyData.alarm_flag_list.cell_UNDV_alarm = ConvertUtil.isBit(input, 1);
+            historyData.alarm_flag_list.cell_abnormal = ConvertUtil.isBit(input, 2);
+            historyData.alarm_flag_list.V_DIF_OH = ConvertUtil.isBit(input, 3);
+            historyData.alarm_flag_list.accumulated_O_TOT_V = ConvertUtil.isBit(input, 4);
+            historyData.alarm_flag_list.accumulated_UND_TOT_V = ConvertUtil.isBit(input, 5);
+            historyData.alarm_flag_list.ENV_O_TEMP = ConvertUtil.isBit(input, 6);
+            historyData.alarm_flag_list.ENV_UND_TEMP = ConvertUtil.isBit(input, 7);
+            historyData.alarm_flag_list.MOS_O_TEMP = ConvertUtil.isBit(input, 8);
+            historyData.alarm_flag_list.MOS_UND_TEMP = ConvertUtil.isBit(input, 9);
+            historyData.alarm_flag_list.CHG_O_TEMP = ConvertUtil.isBit(input, 10);
+            historyData.alarm_flag_list.CHG_UND_TEMP = ConvertUtil.isBit(input, 11);
+            historyData.alarm_flag_list.DISCH_O_TEMP = ConvertUtil.isBit(input, 12);
+            historyData.alarm_flag_list.DISCH_UND_TEMP = ConvertUtil.isBit(input, 13);
+            historyData.alarm_flag_list.TEMP_DIF_OH = ConvertUtil.isBit(input, 14);
+            historyData.alarm_flag_list.CHG_MOS_fail = ConvertUtil.isBit(input, 15);
+            historyData.alarm_flag_list.DISCH_MOS_fail = ConvertUtil.isBit(input, 16);
+            historyData.alarm_flag_list.CHG_OC = ConvertUtil.isBit(input, 17);
+            historyData.alarm_flag_list.DISCH_OC = ConvertUtil.isBit(input, 18);
+            historyData.alarm_flag_list.CHG_CAB_communication = ConvertUtil.isBit(input, 19);
+            historyData.alarm_flag_list.GPRS_communication = ConvertUtil.isBit(input, 20);
+            historyData.alarm_flag_list.fire_alarm = ConvertUtil.isBit(input, 21);
 
             Dictionary<int, string> codeMap = new Dictionary<int, string>{
             { 0,  "单体过高告警" }, { 1,  "单体过低告警" }, { 2,  "单体异常" }, { 3,  "压差过大" },
@@ -158,15 +158,15 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         /// <returns></returns>
         private static string _ProtFlag(uint input)
         {
-            Model.Protocol4BModel.Pack_No_History_Data protocol4BModel = Model.Protocol4BModel.GetInstance().pack_No_History_Data_List;
+            Model.Protocol4BModel.Pack_No_History_Data historyData = Model.Protocol4BModel.GetInstance().pack_No_History_Data_List;
             string result = "";
-            protocol4BModel.PROT_flag_list.fuse = ConvertUtil.isBit(input, 21);
-            protocol4BModel.PROT_flag_list.SOC_L_PROT = ConvertUtil.isBit(input, 22);
-            protocol4BModel.PROT_flag_list.Short_circuit_PROT = ConvertUtil.isBit(input, 23);
-            protocol4BModel.PROT_flag_list.limit_C_PROT = ConvertUtil.isBit(input, 24);
-            protocol4BModel.PROT_flag_list.sample_fail = ConvertUtil.isBit(input, 25);
-            protocol4BModel.PROT_flag_list.NTC_fail = ConvertUtil.isBit(input, 26);
-            protocol4BModel.PROT_flag_list.SYS_fai = ConvertUtil.isBit(input, 27);
+            historyData.PROT_flag_list.fuse = ConvertUtil.isBit(input, 21);
+            historyData.PROT_flag_list.SOC_L_PROT = ConvertUtil.isBit(input, 22);
+            historyData.PROT_flag_list.Short_circuit_PROT = ConvertUtil.isBit(input, 23);
+            historyData.PROT_flag_list.limit_C_PROT = ConvertUtil.isBit(input, 24);
+            historyData.PROT_flag_list.sample_fail = ConvertUtil.isBit(input, 25);
+            historyData.PROT_flag_list.NTC_fail = ConvertUtil.isBit(input, 26);
+            historyData.PROT_flag_list.SYS_fai = ConvertUtil.isBit(input, 27);
             Dictionary<int, string> codeMap = new Dictionary<int, string>{
             { 0,  "单体过压保护" }, { 1,  "单体欠压保护" }, { 2,  "总体过压保护" }, { 3,  "总压欠压保护" },
             { 4,  "充电过流 1 保护" }, { 5,  "充电过流 2 保护" }, { 6,  "放电过流 1 保护" },

@@ -104,13 +104,13 @@ namespace BmsApplication.Service.Protocol.Protocol1363
 
             protocol4CModel.DATATIME = data_time;
 
-            int temp = 0;
+            int statusAndRank = 0;
             protocol4CModel.eventLog.EventType = rep[++current];
-            temp = rep[++current];
+            statusAndRank = rep[++current];
             // Bit 7 of this byte is the event status flag and the low 7 bits are the rank. For
             // example, 0x83 gives status 1 and rank 3.
-            protocol4CModel.eventLog.EventStatus = ((temp & 0x80) == 0x80) ? 1 : 0;
-            protocol4CModel.eventLog.EventRank = temp & 0x7F;
+            protocol4CModel.eventLog.EventStatus = ((statusAndRank & 0x80) == 0x80) ? 1 : 0;
+            protocol4CModel.eventLog.EventRank = statusAndRank & 0x7F;
             protocol4CModel.eventLog.EventNo = rep[++current];
             protocol4CModel.eventLog.EventData = ConvertUtil.Hex8Combine(rep[++current], rep[++current]);
             protocol4CModel.eventLog.EventReferenceVal = ConvertUtil.Hex8Combine(rep[++current], rep[++current]);
