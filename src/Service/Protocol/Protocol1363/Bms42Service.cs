@@ -54,8 +54,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         public static byte[] SU_sent_42_Service(byte commandGroup)
         {
             // The request body is only the command group byte.
-            byte[] data = { commandGroup };
-            return data;
+            return new byte[] { commandGroup };
         }
 
         /// <summary>
@@ -327,12 +326,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
             // The first index is the high byte. The 16 bits are read as a big-endian word, and
             // each flag below comes from one position in that word.
-            var value = new[] { rep[beforeIndex], rep[afterIndex] };
-
             int[] status =
                 ConvertUtil.HexOneSeat(
-                    ConvertUtil.Hex8toUint10(value[0],
-                        value[1]), 16);
+                    ConvertUtil.Hex8toUint10(rep[beforeIndex],
+                        rep[afterIndex]), 16);
             var _V_status_list = Protocol42Model.GetInstance()._V_status_list;
             _V_status_list.cell_OVV_PROT = status[0] == 1;
             _V_status_list.cell_UNDV_PROT = status[1] == 1;
@@ -366,11 +363,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         /// <returns></returns>
         public CStatus _GetCStatusList(byte[] rep, int beforeIndex, int afterIndex)
         {
-            var value = new[] { rep[beforeIndex], rep[afterIndex] };
             int[] status =
                 ConvertUtil.HexOneSeat(
-                    ConvertUtil.Hex8toUint10(value[0],
-                        value[1]), 16);
+                    ConvertUtil.Hex8toUint10(rep[beforeIndex],
+                        rep[afterIndex]), 16);
             var _C_status_list = Protocol42Model.GetInstance()._C_status_list;
             GartaRix_42Service.ClearCStatusList();
 
@@ -421,11 +417,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         /// <returns></returns>
         public TempStatus GetTempStatusList(byte[] rep, int beforeIndex, int afterIndex)
         {
-            var value = new[] { rep[beforeIndex], rep[afterIndex] };
             int[] status =
                 ConvertUtil.HexOneSeat(
-                    ConvertUtil.Hex8toUint10(value[0],
-                        value[1]), 16);
+                    ConvertUtil.Hex8toUint10(rep[beforeIndex],
+                        rep[afterIndex]), 16);
             var _TEMP_status_list = Protocol42Model.GetInstance()._TEMP_status_list;
 
             _TEMP_status_list.CHG_H_TEMP_PROT = status[0] == 1;
@@ -457,11 +452,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         /// <returns></returns>
         public WarningStatus GetWarningStatusList(byte[] rep, int beforeIndex, int afterIndex)
         {
-            var value = new[] { rep[beforeIndex], rep[afterIndex] };
             int[] status =
                 ConvertUtil.HexOneSeat(
-                    ConvertUtil.Hex8toUint10(value[0],
-                        value[1]), 16);
+                    ConvertUtil.Hex8toUint10(rep[beforeIndex],
+                        rep[afterIndex]), 16);
             var _warning_status_list = Protocol42Model.GetInstance()._warning_status_list;
 
             // Bit 0 is reserved and always stored as false.
@@ -496,11 +490,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         /// <returns></returns>
         public FETStatus GetFETStatusList(byte[] rep, int beforeIndex, int afterIndex)
         {
-            var value = new[] { rep[beforeIndex], rep[afterIndex] };
             int[] status =
                 ConvertUtil.HexOneSeat(
-                    ConvertUtil.Hex8toUint10(value[0],
-                        value[1]), 16);
+                    ConvertUtil.Hex8toUint10(rep[beforeIndex],
+                        rep[afterIndex]), 16);
             var _FET_status_list = Protocol42Model.GetInstance()._FET_status_list;
 
             _FET_status_list.CHG_FET_status = status[0] == 1;
@@ -564,9 +557,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         /// <returns></returns>
         private IOStatus GetIOStatusList(byte[] rep, int beforeIndex, int afterIndex)
         {
-            var value = new[] { rep[beforeIndex], rep[afterIndex] };
-
-            int[] status = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(value[0], value[1]), 16);
+            int[] status = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(rep[beforeIndex], rep[afterIndex]), 16);
             var _IO_status_list = Protocol42Model.GetInstance()._IO_status_list;
 
             _IO_status_list.charger_online = status[0] == 1;

@@ -45,8 +45,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         /// <returns></returns>
         public static byte[] SU_sent_43_Service()
         {
-            byte[] data = { };
-            return data;
+            return new byte[] { };
         }
 
         /// <summary>

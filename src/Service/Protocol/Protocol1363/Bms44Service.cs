@@ -44,8 +44,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         /// <returns></returns>
         public static byte[] SU_sent_44_Service(byte commandGroup)
         {
-            byte[] data = { commandGroup };
-            return data;
+            return new byte[] { commandGroup };
         }
 
         /// <summary>

@@ -106,13 +106,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             {
                 // An empty commandType gives an empty string here.
                 Protocol45Model.GetInstance().commandType = ConvertUtil.Bytes2HexString(commandType.Take(1).ToArray());
-                ArrayList datas = new ArrayList();
                 // opt is sized to the whole commandType but filled from index 1, so opt[0] stays
                 // 0. Example: commandType {0x20, 0xAA, 0xBB} gives opt {0x00, 0xAA, 0xBB}.
                 Protocol45Model.GetInstance().opt = new byte[commandType.Length];
                 for (int i = 1; i < commandType.Length; i++)
                 {
-                    datas.Add(ConvertUtil.Bytes2HexString(commandType[i]));
                     Protocol45Model.GetInstance().opt[i] = commandType[i];
                 }
                 return "success";

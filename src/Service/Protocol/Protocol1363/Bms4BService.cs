@@ -354,8 +354,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             pack_No_History_Data_List.SOH = _bms42.getValeAndShift(rep[++current], rep[++current], 10d);
             pack_No_History_Data_List.SOC = _bms42.getValeAndShift(rep[++current], rep[++current], 10d);
             // One byte holds the MOS status, and only its low 8 bits are expanded into the list.
-            UInt16 MOS_Status_For_String = rep[++current];
-            pack_No_History_Data_List.MOS_status = (_convertList(MOS_Status_For_String, 8));
+            pack_No_History_Data_List.MOS_status = (_convertList(rep[++current], 8));
 
             pack_No_History_Data_List.rated_CAP = _isSetNull(rep[++current], rep[++current]);
             pack_No_History_Data_List.ENV_TEMP = _bms42.getValeAndShift(rep[++current], rep[++current], 10d);
@@ -387,8 +386,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             // The event record sits after two bytes per temperature. For example, with temp_start
             // 93 and 4 temperatures, event_start is 102.
             int event_start = temp_start + 1 + TOT_TEMPs * 2;
-            short Event_Record = ConvertUtil.Hex8toInt10(rep[event_start], rep[event_start + 1]);
-            pack_No_History_Data_List.EventRecord = Event_Record;
+            pack_No_History_Data_List.EventRecord = ConvertUtil.Hex8toInt10(rep[event_start], rep[event_start + 1]);
             protocol4BModel.pack_No_History_Data_List = pack_No_History_Data_List;
 
             return protocol4BModel;

@@ -78,8 +78,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         /// <returns></returns>
         public Protocol4EModel SM_Response_4E_Service(byte[] rep)
         {
-            Protocol4EModel protocol4EModel = Protocol4EModel.GetInstance();
-            return protocol4EModel;
+            return Protocol4EModel.GetInstance();
         }
     }
 }
