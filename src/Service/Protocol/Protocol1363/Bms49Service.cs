@@ -44,7 +44,6 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         }
         /// <summary>
 		/// send 49H 
-		/// v
 		/// 友情提醒：请勿调用此方法
 		/// </summary>
         public static byte[] SU_sent_49_Service()

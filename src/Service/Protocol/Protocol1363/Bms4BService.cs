@@ -218,7 +218,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
                 j = 1;
                 result += keyMap[i];
                 result += ' ';
-                if (ConvertUtil.isBit(input, i) == false)
+                if (!ConvertUtil.isBit(input, i))
                 {
                     j = 0;
                 }
@@ -387,7 +387,6 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             // 93 and 4 temperatures, event_start is 102.
             int event_start = temp_start + 1 + TOT_TEMPs * 2;
             pack_No_History_Data_List.EventRecord = ConvertUtil.Hex8toInt10(rep[event_start], rep[event_start + 1]);
-            protocol4BModel.pack_No_History_Data_List = pack_No_History_Data_List;
 
             return protocol4BModel;
         }
