@@ -151,8 +151,8 @@ namespace BmsApplication.Service.Protocol.Protocol1363
 
                 protocol42Model.TOT_Vs = getValeAndShift(rep[10], rep[11], 100);
 
-                // offset starts on the cell count byte at offset 12. Each later read pre-increments
-                // offset, so the read address is always cellNums * 2 + offset, which steps over the cell
+                // offset starts on the cell count byte, 12. Each later read pre-increments offset,
+                // so the read address is always cellNums * 2 + offset, which steps over the cell
                 // voltage block.
                 int offset = 12;
                 var cellNums = rep[offset];
