@@ -125,7 +125,7 @@ namespace BmsApplication.Service.Protocol.GartaRix
 
         /// <summary>
         /// Decodes one 42 reply into the shared model, starting from a fresh instance. Every field
-        /// after the cell block is read at "(dataIndex = dataIndex + 1) + rep_9 * 2", so the order
+        /// after the cell block is read at "(dataIndex = dataIndex + 1) + cellCount * 2", so the order
         /// of the statements is the order of the bytes on the wire. Moving, adding or dropping a
         /// read shifts every field after it.
         /// </summary>
@@ -147,19 +147,19 @@ namespace BmsApplication.Service.Protocol.GartaRix
                 // Byte 9 holds the cell count. Cell voltages follow from byte 10, two bytes per
                 // cell.
                 int dataIndex = 9;
-                int rep_9 = (int)rep[dataIndex];
-                response.num_of_cells = Convert.ToString(rep_9, 10);
-                response.cell_list = _CollectCellList(rep, rep_9, dataIndex);
+                int cellCount = (int)rep[dataIndex];
+                response.num_of_cells = Convert.ToString(cellCount, 10);
+                response.cell_list = _CollectCellList(rep, cellCount, dataIndex);
                 // The pre-increment moves dataIndex to 10, and the cell block is then skipped.
                 // With 16 cells the temperature count sits at 10 + 32 = 42.
-                int TOT_TEMPs = (int)rep[(dataIndex = dataIndex + 1) + rep_9 * 2];
+                int TOT_TEMPs = (int)rep[(dataIndex = dataIndex + 1) + cellCount * 2];
                 // This variant reports one temperature fewer, because the first sensor is the MOS
                 // temperature that is split off just below.
                 response.TOT_TEMPs = Convert.ToString(TOT_TEMPs - 1, 10);
                 // Equals the index of the count byte, so the first temperature starts one byte
                 // after it. With 16 cells that is bytes 43 and 44.
-                int index003 = rep_9 * 2 + dataIndex;
-                List<string> TEMP_list = _GetTEMPList(rep, TOT_TEMPs, index003);
+                int tempCountIndex = cellCount * 2 + dataIndex;
+                List<string> TEMP_list = _GetTEMPList(rep, TOT_TEMPs, tempCountIndex);
                 // The first temperature goes to MOS_TEMP. Removing it leaves only the cell sensors
                 // in TEMP_list, which matches the count stored above.
                 response.MOS_TEMP = TEMP_list[0];
@@ -168,17 +168,17 @@ namespace BmsApplication.Service.Protocol.GartaRix
                 // Skips the temperature block. With 5 sensors dataIndex goes from 10 to 20, so
                 // current is read at 21 + 32 = 53 and 54.
                 dataIndex += TOT_TEMPs * 2;
-                int TOT_Vshift = 10;
+                int TOT_Cshift = 10;
                 // Current is scaled by 10 here but by 100 in SM_Response_42_Service1, so the two
                 // layouts are not interchangeable.
-                response.TOT_C = _Parse2String_int_dot2(rep[(dataIndex = dataIndex + 1) + rep_9 * 2], rep[(dataIndex = dataIndex + 1) + rep_9 * 2], TOT_Vshift);
+                response.TOT_C = _Parse2String_int_dot2(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], TOT_Cshift);
                 // A raw value of 0x7FFF makes getValeAndShift return null rather than a number.
-                response.TOT_Vs = getValeAndShift(rep[(dataIndex = dataIndex + 1) + rep_9 * 2], rep[(dataIndex = dataIndex + 1) + rep_9 * 2], 1000);
+                response.TOT_Vs = getValeAndShift(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], 1000);
                 int C_remaining_capacity_shift = 1000;
-                response.remaining_CAP = _Parse2String_uint_dot2(rep[(dataIndex = dataIndex + 1) + rep_9 * 2], rep[(dataIndex = dataIndex + 1) + rep_9 * 2], C_remaining_capacity_shift);
+                response.remaining_CAP = _Parse2String_uint_dot2(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], C_remaining_capacity_shift);
                 // This byte decides whether a full-capacity field follows. Only the value 2
                 // consumes two more bytes, and every later offset depends on that.
-                int user_custom = (int)rep[(dataIndex = dataIndex + 1) + rep_9 * 2];
+                int user_custom = (int)rep[(dataIndex = dataIndex + 1) + cellCount * 2];
                 response.user_costum = Convert.ToString(user_custom, 10);
                 switch (user_custom)
                 {
@@ -186,12 +186,12 @@ namespace BmsApplication.Service.Protocol.GartaRix
                         int C_full_capacity_shift = 1000;
                         // When user_custom is not 2, full_CAP is never written by this method, and
                         // the SOC below uses whatever value the model already holds.
-                        response.full_CAP = _Parse2String_uint_dot2(rep[(dataIndex = dataIndex + 1) + rep_9 * 2], rep[(dataIndex = dataIndex + 1) + rep_9 * 2], C_full_capacity_shift);
+                        response.full_CAP = _Parse2String_uint_dot2(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], C_full_capacity_shift);
                         break;
                     default:
                         break;
                 }
-                response.Cycles = _Parse2String_uint_dot1(rep[(dataIndex = dataIndex + 1) + rep_9 * 2], rep[(dataIndex = dataIndex + 1) + rep_9 * 2], 1);
+                response.Cycles = _Parse2String_uint_dot1(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], 1);
                 // SOC is remaining divided by full, as a percentage. For example, remaining 50.00
                 // over full 100.00 gives "50.00". Both strings must parse as numbers, otherwise
                 // the catch below logs and rethrows.
@@ -220,54 +220,54 @@ namespace BmsApplication.Service.Protocol.GartaRix
             response.D4SwitchFlag = (a[4] == 1) ? true : false;
             int typeOfBMS = rep[8];
             int dataIndex = 9;
-            int rep_9  = (int)rep[dataIndex];
-            response.num_of_cells = Convert.ToString(rep_9, 10);
-            response.cell_list = _CollectCellList(rep, rep_9, dataIndex);
-            int TOT_TEMPs = (int)rep[(dataIndex = dataIndex + 1) + rep_9 * 2];
+            int cellCount  = (int)rep[dataIndex];
+            response.num_of_cells = Convert.ToString(cellCount, 10);
+            response.cell_list = _CollectCellList(rep, cellCount, dataIndex);
+            int TOT_TEMPs = (int)rep[(dataIndex = dataIndex + 1) + cellCount * 2];
             // Unlike the method above, all temperatures stay in TEMP_list and the count is not
             // reduced.
             response.TOT_TEMPs = Convert.ToString(TOT_TEMPs, 10);
-            int index003 = rep_9 * 2 + dataIndex;
-            response.TEMP_list = _GetTEMPList(rep, TOT_TEMPs, index003);
+            int tempCountIndex = cellCount * 2 + dataIndex;
+            response.TEMP_list = _GetTEMPList(rep, TOT_TEMPs, tempCountIndex);
             dataIndex += TOT_TEMPs * 2;
             int TOT_Vshift = 100;
-            response.TOT_Vs = getValeAndShift(rep[(dataIndex = dataIndex + 1) + rep_9 * 2], rep[(dataIndex = dataIndex + 1) + rep_9 * 2], TOT_Vshift);
-            response.SOC = getValeAndShift(rep[(dataIndex = dataIndex + 1) + rep_9 * 2], rep[(dataIndex = dataIndex + 1) + rep_9 * 2], TOT_Vshift);
+            response.TOT_Vs = getValeAndShift(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], TOT_Vshift);
+            response.SOC = getValeAndShift(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], TOT_Vshift);
             int TOT_Cshift = 100;
-            response.TOT_C = _Parse2String_int_dot2(rep[(dataIndex = dataIndex + 1) + rep_9 * 2], rep[(dataIndex = dataIndex + 1) + rep_9 * 2], TOT_Cshift);
-            response.pack_inter_RES = _Parse2String_uint_dot1(rep[(dataIndex = dataIndex + 1) + rep_9 * 2], rep[(dataIndex = dataIndex + 1) + rep_9 * 2], 10);
-            response.SOH = _Parse2String_uint_dot0(rep[(dataIndex = dataIndex + 1) + rep_9 * 2], rep[(dataIndex = dataIndex + 1) + rep_9 * 2], 1);
-            int user_custom = (int)rep[(dataIndex = dataIndex + 1) + rep_9 * 2];
+            response.TOT_C = _Parse2String_int_dot2(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], TOT_Cshift);
+            response.pack_inter_RES = _Parse2String_uint_dot1(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], 10);
+            response.SOH = _Parse2String_uint_dot0(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], 1);
+            int user_custom = (int)rep[(dataIndex = dataIndex + 1) + cellCount * 2];
             response.user_costum = Convert.ToString(user_custom, 10);
             int C_full_capacity_shift = 100;
-            response.full_CAP = _Parse2String_uint_dot2(rep[(dataIndex = dataIndex + 1) + rep_9 * 2], rep[(dataIndex = dataIndex + 1) + rep_9 * 2], C_full_capacity_shift);
+            response.full_CAP = _Parse2String_uint_dot2(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], C_full_capacity_shift);
             int C_remaining_capacity_shift = 100;
-            response.remaining_CAP = _Parse2String_uint_dot2(rep[(dataIndex = dataIndex + 1) + rep_9 * 2], rep[(dataIndex = dataIndex + 1) + rep_9 * 2], C_remaining_capacity_shift);
-            response.Cycles = _Parse2String_uint_dot1(rep[(dataIndex = dataIndex + 1) + rep_9 * 2], rep[(dataIndex = dataIndex + 1) + rep_9 * 2], 1);
+            response.remaining_CAP = _Parse2String_uint_dot2(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], C_remaining_capacity_shift);
+            response.Cycles = _Parse2String_uint_dot1(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], 1);
             // Each status word is two consecutive bytes, and both index arguments advance
             // dataIndex in turn. The first argument is the high byte.
-            response._V_status_list = _GetVStatusList(rep, (dataIndex = dataIndex + 1) + rep_9 * 2, (dataIndex = dataIndex + 1) + rep_9 * 2);
-            response._C_status_list = _GetCStatusList(rep, (dataIndex = dataIndex + 1) + rep_9 * 2, (dataIndex = dataIndex + 1) + rep_9 * 2);
-            response._TEMP_status_list = GetTempStatusList(rep, (dataIndex = dataIndex + 1) + rep_9 * 2, (dataIndex = dataIndex + 1) + rep_9 * 2);
-            response._warning_status_list = GetWarningStatusList(rep, (dataIndex = dataIndex + 1) + rep_9 * 2, (dataIndex = dataIndex + 1) + rep_9 * 2);
-            response._FET_status_list = GetFETStatusList(rep, (dataIndex = dataIndex + 1) + rep_9 * 2, (dataIndex = dataIndex + 1) + rep_9 * 2);
+            response._V_status_list = _GetVStatusList(rep, (dataIndex = dataIndex + 1) + cellCount * 2, (dataIndex = dataIndex + 1) + cellCount * 2);
+            response._C_status_list = _GetCStatusList(rep, (dataIndex = dataIndex + 1) + cellCount * 2, (dataIndex = dataIndex + 1) + cellCount * 2);
+            response._TEMP_status_list = GetTempStatusList(rep, (dataIndex = dataIndex + 1) + cellCount * 2, (dataIndex = dataIndex + 1) + cellCount * 2);
+            response._warning_status_list = GetWarningStatusList(rep, (dataIndex = dataIndex + 1) + cellCount * 2, (dataIndex = dataIndex + 1) + cellCount * 2);
+            response._FET_status_list = GetFETStatusList(rep, (dataIndex = dataIndex + 1) + cellCount * 2, (dataIndex = dataIndex + 1) + cellCount * 2);
             // The per-cell lists get 16 entries from these low words. The _High calls below append
             // 16 more to the same list, giving 32 entries per list.
-            response.OVV_PROT_status_list = Collect_OVV_PROT_Status_List(rep, (dataIndex = dataIndex + 1) + rep_9 * 2, (dataIndex = dataIndex + 1) + rep_9 * 2);
-            response.UNDV_PROT_status_list = Collect_UNDV_PROT_status_List(rep, (dataIndex = dataIndex + 1) + rep_9 * 2, (dataIndex = dataIndex + 1) + rep_9 * 2);
-            response.high_V_alarm_status_list = Collect_high_V_alarm_status_List(rep, (dataIndex = dataIndex + 1) + rep_9 * 2, (dataIndex = dataIndex + 1) + rep_9 * 2);
-            response.low_V_alarm_status_list = Collect_low_V_alarm_status_List(rep, (dataIndex = dataIndex + 1) + rep_9 * 2, (dataIndex = dataIndex + 1) + rep_9 * 2);
-            response.balance_status_status_list = Collect_balance_status_List(rep, (dataIndex = dataIndex + 1) + rep_9 * 2, (dataIndex = dataIndex + 1) + rep_9 * 2);
+            response.OVV_PROT_status_list = Collect_OVV_PROT_Status_List(rep, (dataIndex = dataIndex + 1) + cellCount * 2, (dataIndex = dataIndex + 1) + cellCount * 2);
+            response.UNDV_PROT_status_list = Collect_UNDV_PROT_status_List(rep, (dataIndex = dataIndex + 1) + cellCount * 2, (dataIndex = dataIndex + 1) + cellCount * 2);
+            response.high_V_alarm_status_list = Collect_high_V_alarm_status_List(rep, (dataIndex = dataIndex + 1) + cellCount * 2, (dataIndex = dataIndex + 1) + cellCount * 2);
+            response.low_V_alarm_status_list = Collect_low_V_alarm_status_List(rep, (dataIndex = dataIndex + 1) + cellCount * 2, (dataIndex = dataIndex + 1) + cellCount * 2);
+            response.balance_status_status_list = Collect_balance_status_List(rep, (dataIndex = dataIndex + 1) + cellCount * 2, (dataIndex = dataIndex + 1) + cellCount * 2);
             // The high words come in a different order (balance first, then OVV, UNDV, high V, low
             // V) from the low words above. The calls must stay in this order to match the frame.
-            response.balance_status_status_list = Collect_balance_status_List_High(response.balance_status_status_list, rep, (dataIndex = dataIndex + 1) + rep_9 * 2, (dataIndex = dataIndex + 1) + rep_9 * 2);
-            response.OVV_PROT_status_list =Collect_OVV_PROT_Status_List_High(response.OVV_PROT_status_list, rep, (dataIndex = dataIndex + 1) + rep_9 * 2, (dataIndex = dataIndex + 1) + rep_9 * 2);
-            response.UNDV_PROT_status_list = Collect_UNDV_PROT_status_List_High(response.UNDV_PROT_status_list, rep, (dataIndex = dataIndex + 1) + rep_9 * 2, (dataIndex = dataIndex + 1) + rep_9 * 2);
-            response.high_V_alarm_status_list = Collect_high_V_alarm_status_List_High(response.high_V_alarm_status_list, rep, (dataIndex = dataIndex + 1) + rep_9 * 2, (dataIndex = dataIndex + 1) + rep_9 * 2);
-            response.low_V_alarm_status_list = Collect_low_V_alarm_status_List_High(response.low_V_alarm_status_list, rep, (dataIndex = dataIndex + 1) + rep_9 * 2, (dataIndex = dataIndex + 1) + rep_9 * 2);
+            response.balance_status_status_list = Collect_balance_status_List_High(response.balance_status_status_list, rep, (dataIndex = dataIndex + 1) + cellCount * 2, (dataIndex = dataIndex + 1) + cellCount * 2);
+            response.OVV_PROT_status_list =Collect_OVV_PROT_Status_List_High(response.OVV_PROT_status_list, rep, (dataIndex = dataIndex + 1) + cellCount * 2, (dataIndex = dataIndex + 1) + cellCount * 2);
+            response.UNDV_PROT_status_list = Collect_UNDV_PROT_status_List_High(response.UNDV_PROT_status_list, rep, (dataIndex = dataIndex + 1) + cellCount * 2, (dataIndex = dataIndex + 1) + cellCount * 2);
+            response.high_V_alarm_status_list = Collect_high_V_alarm_status_List_High(response.high_V_alarm_status_list, rep, (dataIndex = dataIndex + 1) + cellCount * 2, (dataIndex = dataIndex + 1) + cellCount * 2);
+            response.low_V_alarm_status_list = Collect_low_V_alarm_status_List_High(response.low_V_alarm_status_list, rep, (dataIndex = dataIndex + 1) + cellCount * 2, (dataIndex = dataIndex + 1) + cellCount * 2);
             // The machine status is a single byte, so only one index is consumed.
-            response._machine_status_list = _GetMachineStatusList(rep, (dataIndex = dataIndex + 1) + rep_9 * 2);
-            response._IO_status_list = GetIOStatusList(rep, (dataIndex = dataIndex + 1) + rep_9 * 2, (dataIndex = dataIndex + 1) + rep_9 * 2);
+            response._machine_status_list = _GetMachineStatusList(rep, (dataIndex = dataIndex + 1) + cellCount * 2);
+            response._IO_status_list = GetIOStatusList(rep, (dataIndex = dataIndex + 1) + cellCount * 2, (dataIndex = dataIndex + 1) + cellCount * 2);
             return response;
         }
 
@@ -292,12 +292,12 @@ namespace BmsApplication.Service.Protocol.GartaRix
         /// <summary>
         /// index points at the count byte, and each sensor takes the next two bytes.
         /// </summary>
-        public List<string> _GetTEMPList(byte[] rep, int cellNums, int index)
+        public List<string> _GetTEMPList(byte[] rep, int tempNums, int index)
         {
             List<string> tempList = new List<string>();
             string temperature = "";
 
-            for (int i = 1; i <= cellNums * 2; i += 2)
+            for (int i = 1; i <= tempNums * 2; i += 2)
             {
                 // add to list
                 temperature = _Parse2String_int_dot1(rep[index + i], rep[index + i + 1], -2731, 10);
@@ -441,25 +441,25 @@ namespace BmsApplication.Service.Protocol.GartaRix
         {
             byte[] _tempHexArr = { rep[beforeIndex], rep[afterIndex] };
             int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(_tempHexArr[0], _tempHexArr[1]), 16);
-            TempStatus cStatus = Protocol42Model.GetInstance()._TEMP_status_list;
+            TempStatus tempStatus = Protocol42Model.GetInstance()._TEMP_status_list;
 
-            cStatus.CHG_H_TEMP_PROT = (c[0] == 1) ? true : false;
-            cStatus.CHG_L_TEMP_PROT = (c[1] == 1) ? true : false;
-            cStatus.DISCH_H_TEMP_PROT = (c[2] == 1) ? true : false;
-            cStatus.DISCH_L_TEMP_PROT = (c[3] == 1) ? true : false;
-            cStatus.ENV_H_TEMP_PROT = (c[4] == 1) ? true : false;
-            cStatus.ENV_L_TEMP_PROT = (c[5] == 1) ? true : false;
-            cStatus.MOS_H_TEMP_PROT = (c[6] == 1) ? true : false;
-            cStatus.power_L_TEMP_PROT = (c[7] == 1) ? true : false;
-            cStatus.CHG_H_TEMP_alarm = (c[8] == 1) ? true : false;
-            cStatus.CHG_L_TEMP_alarm = (c[9] == 1) ? true : false;
-            cStatus.DISCH_H_TEMP_alarm = (c[10] == 1) ? true : false;
-            cStatus.DISCH_L_TEMP_alarm = (c[11] == 1) ? true : false;
-            cStatus.ENV_H_TEMP_alarm = (c[12] == 1) ? true : false;
-            cStatus.ENV_L_TEMP_alarm = (c[13] == 1) ? true : false;
-            cStatus.MOS_H_TEMP_alarm = (c[14] == 1) ? true : false;
-            cStatus.MOS_L_TEMP_alarm = (c[15] == 1) ? true : false;
-            return cStatus;
+            tempStatus.CHG_H_TEMP_PROT = (c[0] == 1) ? true : false;
+            tempStatus.CHG_L_TEMP_PROT = (c[1] == 1) ? true : false;
+            tempStatus.DISCH_H_TEMP_PROT = (c[2] == 1) ? true : false;
+            tempStatus.DISCH_L_TEMP_PROT = (c[3] == 1) ? true : false;
+            tempStatus.ENV_H_TEMP_PROT = (c[4] == 1) ? true : false;
+            tempStatus.ENV_L_TEMP_PROT = (c[5] == 1) ? true : false;
+            tempStatus.MOS_H_TEMP_PROT = (c[6] == 1) ? true : false;
+            tempStatus.power_L_TEMP_PROT = (c[7] == 1) ? true : false;
+            tempStatus.CHG_H_TEMP_alarm = (c[8] == 1) ? true : false;
+            tempStatus.CHG_L_TEMP_alarm = (c[9] == 1) ? true : false;
+            tempStatus.DISCH_H_TEMP_alarm = (c[10] == 1) ? true : false;
+            tempStatus.DISCH_L_TEMP_alarm = (c[11] == 1) ? true : false;
+            tempStatus.ENV_H_TEMP_alarm = (c[12] == 1) ? true : false;
+            tempStatus.ENV_L_TEMP_alarm = (c[13] == 1) ? true : false;
+            tempStatus.MOS_H_TEMP_alarm = (c[14] == 1) ? true : false;
+            tempStatus.MOS_L_TEMP_alarm = (c[15] == 1) ? true : false;
+            return tempStatus;
         }
 
         public static void ClearTempStatusList()
@@ -489,24 +489,24 @@ namespace BmsApplication.Service.Protocol.GartaRix
         {
             byte[] _tempHexArr = { rep[beforeIndex], rep[afterIndex] };
             int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(_tempHexArr[0], _tempHexArr[1]), 16);
-            WarningStatus cStatus = Protocol42Model.GetInstance()._warning_status_list;
-            cStatus.rvd = false;
-            cStatus.CHG_FET_fail_alarm = (c[1] == 1) ? true : false;
-            cStatus.extern_SD_fail_alarm = (c[2] == 1) ? true : false;
-            cStatus.SPI_fail_alarm = (c[3] == 1) ? true : false;
-            cStatus.E2P_fail_alarm = (c[4] == 1) ? true : false;
-            cStatus.LED_alarm = (c[5] == 1) ? true : false;
-            cStatus.Buzzer_alarm = (c[6] == 1) ? true : false;
-            cStatus.low_BAT_alarm = (c[7] == 1) ? true : false;
-            cStatus.MOS_H_TEMP_PROT = (c[8] == 1) ? true : false;
-            cStatus.heating_film_fail = (c[9] == 1) ? true : false;
-            cStatus.limit_board_fail = (c[10] == 1) ? true : false;
-            cStatus.sampling_fail = (c[11] == 1) ? true : false;
-            cStatus.cell_fail = (c[12] == 1) ? true : false;
-            cStatus.NTC_fail = (c[13] == 1) ? true : false;
-            cStatus.CHG_MOS_fail = (c[14] == 1) ? true : false;
-            cStatus.DISCH_MOS_fail = (c[15] == 1) ? true : false;
-            return cStatus;
+            WarningStatus warningStatus = Protocol42Model.GetInstance()._warning_status_list;
+            warningStatus.rvd = false;
+            warningStatus.CHG_FET_fail_alarm = (c[1] == 1) ? true : false;
+            warningStatus.extern_SD_fail_alarm = (c[2] == 1) ? true : false;
+            warningStatus.SPI_fail_alarm = (c[3] == 1) ? true : false;
+            warningStatus.E2P_fail_alarm = (c[4] == 1) ? true : false;
+            warningStatus.LED_alarm = (c[5] == 1) ? true : false;
+            warningStatus.Buzzer_alarm = (c[6] == 1) ? true : false;
+            warningStatus.low_BAT_alarm = (c[7] == 1) ? true : false;
+            warningStatus.MOS_H_TEMP_PROT = (c[8] == 1) ? true : false;
+            warningStatus.heating_film_fail = (c[9] == 1) ? true : false;
+            warningStatus.limit_board_fail = (c[10] == 1) ? true : false;
+            warningStatus.sampling_fail = (c[11] == 1) ? true : false;
+            warningStatus.cell_fail = (c[12] == 1) ? true : false;
+            warningStatus.NTC_fail = (c[13] == 1) ? true : false;
+            warningStatus.CHG_MOS_fail = (c[14] == 1) ? true : false;
+            warningStatus.DISCH_MOS_fail = (c[15] == 1) ? true : false;
+            return warningStatus;
         }
 
         public static void ClearWarningStatusList()
@@ -536,30 +536,30 @@ namespace BmsApplication.Service.Protocol.GartaRix
         {
             byte[] _tempHexArr = { rep[beforeIndex], rep[afterIndex] };
             int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(_tempHexArr[0], _tempHexArr[1]), 16);
-            FETStatus cStatus = Protocol42Model.GetInstance()._FET_status_list;
-            cStatus.CHG_FET_status = (c[0] == 1) ? true : false;
-            cStatus.DISCH_FET_status = (c[1] == 1) ? true : false;
-            cStatus.CHG_FET_fail = (c[2] == 1) ? true : false;
-            cStatus.DISCH_FET_fail = (c[3] == 1) ? true : false;
+            FETStatus fetStatus = Protocol42Model.GetInstance()._FET_status_list;
+            fetStatus.CHG_FET_status = (c[0] == 1) ? true : false;
+            fetStatus.DISCH_FET_status = (c[1] == 1) ? true : false;
+            fetStatus.CHG_FET_fail = (c[2] == 1) ? true : false;
+            fetStatus.DISCH_FET_fail = (c[3] == 1) ? true : false;
             bool limit_C_1 = (c[4] == 1) ? true : false;
             bool limit_C_2 = (c[5] == 1) ? true : false;
             // Elements 4 and 5 together select exactly one of four current limits. Both 0 gives
             // none, 4 alone gives 20A, 5 alone gives 10A, and both give 25A.
-            cStatus.limit_C_none = (limit_C_1 == false && limit_C_2 == false);
-            cStatus.limit_C_20A = (limit_C_1 == true && limit_C_2 == false);
-            cStatus.limit_C_10A = (limit_C_1 == false && limit_C_2 == true);
-            cStatus.limit_C_25A = (limit_C_1 == true && limit_C_2 == true);
-            cStatus.heating_film = (c[6] == 1) ? true : false;
-            cStatus.constant_C_MOS_status = (c[7] == 1) ? true : false;
-            cStatus.close_4G = (c[8] == 1) ? true : false;
-            cStatus.CHG_signal = (c[9] == 1) ? true : false;
-            cStatus.pack_as_power = (c[10] == 1) ? true : false;
-            cStatus.LED_alarm_status = (c[11] == 1) ? true : false;
-            cStatus.buzzer_status = (c[12] == 1) ? true : false;
-            cStatus.AFE_chip_fail = (c[13] == 1) ? true : false;
-            cStatus.AFE_alarm_pin_fail = (c[14] == 1) ? true : false;
-            cStatus.low_BAT_PROT = (c[15] == 1) ? true : false;
-            return cStatus;
+            fetStatus.limit_C_none = (limit_C_1 == false && limit_C_2 == false);
+            fetStatus.limit_C_20A = (limit_C_1 == true && limit_C_2 == false);
+            fetStatus.limit_C_10A = (limit_C_1 == false && limit_C_2 == true);
+            fetStatus.limit_C_25A = (limit_C_1 == true && limit_C_2 == true);
+            fetStatus.heating_film = (c[6] == 1) ? true : false;
+            fetStatus.constant_C_MOS_status = (c[7] == 1) ? true : false;
+            fetStatus.close_4G = (c[8] == 1) ? true : false;
+            fetStatus.CHG_signal = (c[9] == 1) ? true : false;
+            fetStatus.pack_as_power = (c[10] == 1) ? true : false;
+            fetStatus.LED_alarm_status = (c[11] == 1) ? true : false;
+            fetStatus.buzzer_status = (c[12] == 1) ? true : false;
+            fetStatus.AFE_chip_fail = (c[13] == 1) ? true : false;
+            fetStatus.AFE_alarm_pin_fail = (c[14] == 1) ? true : false;
+            fetStatus.low_BAT_PROT = (c[15] == 1) ? true : false;
+            return fetStatus;
         }
 
         public static void ClearFETStatusList()
@@ -623,19 +623,19 @@ namespace BmsApplication.Service.Protocol.GartaRix
         {
             byte[] _tempHexArr = { rep[beforeIndex], rep[afterIndex] };
             int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(_tempHexArr[0], _tempHexArr[1]), 16);
-            IOStatus cStatus = Protocol42Model.GetInstance()._IO_status_list;
-            cStatus.charger_online = (c[0] == 1) ? true : false;
-            cStatus.ACC_signal = (c[1] == 1) ? true : false;
-            cStatus.ON_signal = (c[2] == 1) ? true : false;
-            cStatus.aerosol_detection = (c[3] == 1) ? true : false;
-            cStatus.batteryDischLocked = (c[4] == 1) ? true : false;
-            cStatus.AntiTheftLocked = (c[5] == 1) ? true : false;
-            cStatus.batteryChgLocked = (c[6] == 1) ? true : false;
-            cStatus.pre_DISCH_MOS = (c[8] == 1) ? true : false;
-            cStatus.crystal_oscillator_fail = (c[12] == 1) ? true : false;
-            cStatus.EEP_fail = (c[13] == 1) ? true : false;
-            cStatus.SystemLock = (c[15] == 1) ? true : false;
-            return cStatus;
+            IOStatus ioStatus = Protocol42Model.GetInstance()._IO_status_list;
+            ioStatus.charger_online = (c[0] == 1) ? true : false;
+            ioStatus.ACC_signal = (c[1] == 1) ? true : false;
+            ioStatus.ON_signal = (c[2] == 1) ? true : false;
+            ioStatus.aerosol_detection = (c[3] == 1) ? true : false;
+            ioStatus.batteryDischLocked = (c[4] == 1) ? true : false;
+            ioStatus.AntiTheftLocked = (c[5] == 1) ? true : false;
+            ioStatus.batteryChgLocked = (c[6] == 1) ? true : false;
+            ioStatus.pre_DISCH_MOS = (c[8] == 1) ? true : false;
+            ioStatus.crystal_oscillator_fail = (c[12] == 1) ? true : false;
+            ioStatus.EEP_fail = (c[13] == 1) ? true : false;
+            ioStatus.SystemLock = (c[15] == 1) ? true : false;
+            return ioStatus;
         }
 
         public static void ClearIOStatusList()
@@ -660,14 +660,14 @@ namespace BmsApplication.Service.Protocol.GartaRix
         /// </summary>
         public string getValeAndShift(byte high, byte low, double offset)
         {
-            int val16 = ConvertUtil.Hex8toUint10(high, low);
-            if (val16 == 0x7fff)
+            int raw = ConvertUtil.Hex8toUint10(high, low);
+            if (raw == 0x7fff)
             {
                 return null;
             }
             else
             {
-                return (Math.Round(val16 / offset, 2)).ToString("F2", new CultureInfo("zh-CN"));
+                return (Math.Round(raw / offset, 2)).ToString("F2", new CultureInfo("zh-CN"));
             }
         }
 
@@ -677,9 +677,9 @@ namespace BmsApplication.Service.Protocol.GartaRix
         /// </summary>
         public string getValeAndShift(byte high, byte low)
         {
-            int val16 = ConvertUtil.Hex8toUint10(high, low);
+            int raw = ConvertUtil.Hex8toUint10(high, low);
             {
-                return (Math.Round(val16 / 1d, 2)).ToString("F2", new CultureInfo("zh-CN"));
+                return (Math.Round(raw / 1d, 2)).ToString("F2", new CultureInfo("zh-CN"));
             }
         }
 

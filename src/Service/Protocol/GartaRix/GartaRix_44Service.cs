@@ -199,29 +199,29 @@ namespace BmsApplication.Service.Protocol.GartaRix
             var sm = GartaRix_44Model.GetInstance();
             int index = 8;
             sm.numOfCell = rep[++index];
-            byte tmpH = 0;
-            bool readFailWarning = false;
-            bool cellWaring = false;
+            byte cellState = 0;
+            bool cellUndervoltage = false;
+            bool cellOvervoltage = false;
             // Both lists are cleared first, so each reply replaces the previous one in the shared
             // singleton model.
             sm.cellVoltageList.Clear();
             for (var i = 0; i < sm.numOfCell; i++)
             {
-                tmpH = rep[++index];
-                sm.cellVoltageList.Add(tmpH);
+                cellState = rep[++index];
+                sm.cellVoltageList.Add(cellState);
                 // In each cell byte, 1 sets the cell-undervoltage flag and 2 sets the overvoltage
                 // flag. Any other value leaves both flags unchanged.
-                if (tmpH == 0x01)
+                if (cellState == 0x01)
                 {
-                    readFailWarning = true;
+                    cellUndervoltage = true;
                 }
-                if (tmpH == 0x02)
+                if (cellState == 0x02)
                 {
-                    cellWaring = true;
+                    cellOvervoltage = true;
                 }
             }
-            Protocol42Model.GetInstance()._V_status_list.cell_UNDV_PROT = readFailWarning;
-            Protocol42Model.GetInstance()._V_status_list.cell_OVV_PROT = cellWaring;
+            Protocol42Model.GetInstance()._V_status_list.cell_UNDV_PROT = cellUndervoltage;
+            Protocol42Model.GetInstance()._V_status_list.cell_OVV_PROT = cellOvervoltage;
             sm.numOfTemp = rep[++index];
             // numOfTemp counts the BMS temperature too, so the cell list takes numOfTemp-1
             // entries. A count of 0 gives no entries.

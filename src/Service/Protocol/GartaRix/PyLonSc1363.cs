@@ -112,9 +112,9 @@ namespace BmsApplication.Service.Protocol.GartaRix
         /// Returns false when the header cannot be parsed. An error RTN code is logged, the buffer
         /// is cleared and false is returned.
         /// </summary>
-        public static bool CheckRtn(byte[] protocol1633Rx, byte[] SM_response)
+        public static bool CheckRtn(byte[] protocol1363Rx, byte[] SM_response)
         {
-            var model = _DealRequestData(protocol1633Rx, SM_response);
+            var model = _DealRequestData(protocol1363Rx, SM_response);
             if (model == null)
             {
                 return false;
@@ -159,21 +159,21 @@ namespace BmsApplication.Service.Protocol.GartaRix
         /// Decodes a frame only when byte 2 matches addr, and broadcasts the result to web clients.
         /// A mismatch, a decode exception or an unknown cid2 broadcasts "400" and returns null.
         /// </summary>
-        public static Object SmResponse(byte addr, byte cid2, byte[] protocol1633Rx, byte[] SM_response)
+        public static Object SmResponse(byte addr, byte cid2, byte[] protocol1363Rx, byte[] SM_response)
         {
             logger.Info(ConvertUtil.Ascii_2_String(SM_response));
             string result = string.Empty;
-            if (protocol1633Rx[2] == addr)
+            if (protocol1363Rx[2] == addr)
             {
                 try
                 {
                     switch (cid2)
                     {
                         case 0x42:
-                            result = JSONUtil.Convert2Json(GartaRix_42Service.GetInstance().SM_Response_42_Service(protocol1633Rx));
+                            result = JSONUtil.Convert2Json(GartaRix_42Service.GetInstance().SM_Response_42_Service(protocol1363Rx));
                             break;
                         case 0x44:
-                            GartaRix_44Service.GetInstance().SM_Response_44_Service(protocol1633Rx);
+                            GartaRix_44Service.GetInstance().SM_Response_44_Service(protocol1363Rx);
                             Protocol42Model.GetInstance().Cid2 = "44";
                             result = JSONUtil.Convert2Json(Protocol42Model.GetInstance());
                             break;
@@ -196,10 +196,10 @@ namespace BmsApplication.Service.Protocol.GartaRix
             return "success";
         }
 
-        private static MutiPackCommonModel _DealRequestData(byte[] protocol1633Rx, byte[] originalAsciiData)
+        private static MutiPackCommonModel _DealRequestData(byte[] protocol1363Rx, byte[] originalAsciiData)
         {
             //补充进行ASCII及校验位计算
-            var model = _ParsingHeader(protocol1633Rx, originalAsciiData);
+            var model = _ParsingHeader(protocol1363Rx, originalAsciiData);
             //报文不正确，返回
             if (model == null)
             {
@@ -401,8 +401,8 @@ namespace BmsApplication.Service.Protocol.GartaRix
             //add prefix '~'
             ascii[0] = protocolHead;
             int i = 1;
-            foreach (var asii in ConvertUtil.Hex_2_Ascii(data.Skip(1).Take(len).ToArray()))
-                ascii[i++] = asii;
+            foreach (var hexChar in ConvertUtil.Hex_2_Ascii(data.Skip(1).Take(len).ToArray()))
+                ascii[i++] = hexChar;
             //add CR
             ascii[ascii.Length - 1] = 0xd;
             return ascii;

@@ -90,11 +90,11 @@ namespace BmsApplication.Service.Protocol.ISDN
         /// </summary>
         public static bool CheckRtn(byte[] SM_response)
         {
-            var packHeade = _ParsingHeader(SM_response);
-            if (packHeade == null)
+            var packHeader = _ParsingHeader(SM_response);
+            if (packHeader == null)
                 return false;
 
-            switch (packHeade.CID2)
+            switch (packHeader.CID2)
             {
                 case "1":
                     logger.Info("CID2 normal");

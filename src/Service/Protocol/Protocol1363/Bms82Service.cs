@@ -47,13 +47,13 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         }
 
         //计算扩大倍数
-        private static int _setValue(double input, double offSet)
+        private static int _setValue(double input, double scale)
         {
-            // 32767 is passed through unscaled; every other value is multiplied by offSet and
-            // truncated toward zero, e.g. 1.237 with offSet 100 gives 123. The product is taken in
+            // 32767 is passed through unscaled; every other value is multiplied by scale and
+            // truncated toward zero, e.g. 1.237 with scale 100 gives 123. The product is taken in
             // decimal, so 1.15 gives 115 rather than the double's 114.99999999999999.
             if (input != 32767)
-                return (int)((decimal)input * (decimal)offSet);
+                return (int)((decimal)input * (decimal)scale);
             else
                 return (int)input;
         }
@@ -143,9 +143,9 @@ namespace BmsApplication.Service.Protocol.Protocol1363
 
             /* 电压2*/
             //电压数量 2个字节
-            byte[] inputB = ConvertUtil.Int16ToHex8(volTotal / 2);
-            commandData[target++] = inputB[0];
-            commandData[target++] = inputB[1];
+            byte[] volTotalB = ConvertUtil.Int16ToHex8(volTotal / 2);
+            commandData[target++] = volTotalB[0];
+            commandData[target++] = volTotalB[1];
             for (; target < (1 + basicTotal + volTotal + 2);)
             {
                 //电压数据默认不校准

@@ -407,9 +407,9 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
             // Each pair of bytes becomes a 16-bit value with the first byte high, and the two
             // halves are then joined into 32 bits.
-            ushort ip16_1 = ConvertUtil.Hex8toUint10(byte1, byte2);
-            ushort ip16_2 = ConvertUtil.Hex8toUint10(byte3, byte4);
-            uint ip32_1 = ConvertUtil.Hex16Combine(ip16_1, ip16_2);
+            ushort high16 = ConvertUtil.Hex8toUint10(byte1, byte2);
+            ushort low16 = ConvertUtil.Hex8toUint10(byte3, byte4);
+            uint ip32_1 = ConvertUtil.Hex16Combine(high16, low16);
             return ip32_1;
         }
 

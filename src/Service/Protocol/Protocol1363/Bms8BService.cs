@@ -62,15 +62,15 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
             // Result and Cid2 are written before the failure check. After a rejected command the
             // model still reflects this attempt, even though the method returns null.
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
             // A null return means the device did not accept the command. On success the caller
             // gets the model serialized as JSON.
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -86,11 +86,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -109,11 +109,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             // while 9650 also becomes 96, so any remainder below 100 is lost.
             commandDataF = commandDataF / 100;
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -130,11 +130,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -147,11 +147,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -164,11 +164,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -181,11 +181,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -198,11 +198,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -215,11 +215,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -241,20 +241,20 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             byte[] data2 = Util.ConvertUtil.Ip2Hex16Bytes(trapAddr2);
             // All four frames are always sent. They are separate Tx calls, not one transaction, so
             // if some fail the device can be left holding a mix of old and new address bytes.
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool trap1FirstSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, (byte)0x0A, data[0], data[1] });
-            bool flag2 = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool trap1SecondSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, (byte)0x0B, data[2], data[3] });
-            bool flag3 = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool trap2FirstSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, (byte)0x0C, data2[0], data2[1] });
-            bool flag4 = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool trap2SecondSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, (byte)0x0D, data2[2], data2[3] });
             // The non-short-circuit & combines results only after every frame has gone out. The
             // method reports success only if all four were accepted.
-            bool flag5 = flag & flag2 & flag3 & flag4;
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag5;
+            bool result = trap1FirstSent & trap1SecondSent & trap2FirstSent & trap2SecondSent;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag5)
+            if (!result)
             {
                 return null;
             }
@@ -274,17 +274,17 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             byte[] data = Util.ConvertUtil.Ip2Hex16Bytes(serverIp);
             // Both frames are sent even if the first is rejected, so a failure can leave half of
             // the address updated.
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool firstSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, (byte)0x0E, data[0], data[1] });
-            bool flag2 = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool secondSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, (byte)0x0F, data[2], data[3] });
-            bool flag3 = flag & flag2;
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag3;
+            bool result = firstSent & secondSent;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
             // Only some setters store commandType in the model. Setters that do not store it leave
             // the value from whichever call last set it.
             BmsApplication.Model.Protocol8A8BModel.GetInstance().commandType = commandType;
-            if (!flag3)
+            if (!result)
             {
                 return null;
             }
@@ -301,12 +301,12 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(port);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
             BmsApplication.Model.Protocol8A8BModel.GetInstance().commandType = commandType;
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -326,14 +326,14 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             byte[] data = Util.ConvertUtil.Int32ToHex8(commandDataF);
             // Both halves are always sent. If only one is accepted, the stored longitude combines
             // one new half with one old half.
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool firstSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, (byte)0x11, data[0], data[1] });
-            bool flag2 = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool secondSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, (byte)0x12, data[2], data[3] });
-            bool flag3 = flag & flag2;
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag3;
+            bool result = firstSent & secondSent;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag3)
+            if (!result)
             {
                 return null;
             }
@@ -352,14 +352,14 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             byte[] data = Util.ConvertUtil.Int32ToHex8(commandDataF);
             // Both halves are always sent. A partial acceptance leaves a mixed latitude on the
             // device.
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool firstSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, (byte)0x13, data[0], data[1] });
-            bool flag2 = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool secondSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, (byte)0x14, data[2], data[3] });
-            bool flag3 = flag & flag2;
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag3;
+            bool result = firstSent & secondSent;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag3)
+            if (!result)
             {
                 return null;
             }
@@ -376,11 +376,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -393,11 +393,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -410,11 +410,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -427,11 +427,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -455,18 +455,18 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             // 70000 (0x00011170) gives bytes 70 11 01 00 in memory, so frame 0x19 carries 00 01
             // and frame 0x1A carries 11 70.
             byte[] data = BitConverter.GetBytes(Convert.ToUInt32(commandDataF));
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool firstSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, (byte)0x19, data[3], data[2] });
-            bool flag2 = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool secondSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, (byte)0x1A, data[1], data[0] });
             // Both frames are sent before their results are combined. Success requires both to be
             // accepted.
-            bool flag3 = flag & flag2;
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag3;
+            bool result = firstSent & secondSent;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
             // The model records the first subcommand of the pair as the command type.
             BmsApplication.Model.Protocol8A8BModel.GetInstance().commandType = (byte)0x19;
-            if (!flag3)
+            if (!result)
             {
                 return null;
             }
@@ -483,16 +483,16 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = BitConverter.GetBytes(Convert.ToUInt32(commandDataF));
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool firstSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, (byte)0x1B, data[3], data[2] });
-            bool flag2 = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool secondSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, (byte)0x1C, data[1], data[0] });
-            bool flag3 = flag & flag2;
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag3;
+            bool result = firstSent & secondSent;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
             // The first subcommand of the pair is what the model reports.
             BmsApplication.Model.Protocol8A8BModel.GetInstance().commandType = (byte)0x1B;
-            if (!flag3)
+            if (!result)
             {
                 return null;
             }
@@ -508,16 +508,16 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = BitConverter.GetBytes(Convert.ToUInt32(commandDataF));
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool firstSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, (byte)0x1D, data[3], data[2] });
-            bool flag2 = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool secondSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, (byte)0x1E, data[1], data[0] });
-            bool flag3 = flag & flag2;
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag3;
+            bool result = firstSent & secondSent;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
             // The model reports 0x1D, the first of the two subcommands.
             BmsApplication.Model.Protocol8A8BModel.GetInstance().commandType = (byte)0x1D;
-            if (!flag3)
+            if (!result)
             {
                 return null;
             }
@@ -533,11 +533,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -550,11 +550,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -566,11 +566,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -587,11 +587,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -604,11 +604,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -621,11 +621,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -644,11 +644,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(Convert.ToInt16(commandDataF * 100));
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -666,11 +666,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(Convert.ToInt16(commandDataF));
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -687,11 +687,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -704,11 +704,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -721,11 +721,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -741,11 +741,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -762,11 +762,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -779,11 +779,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -800,11 +800,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -816,11 +816,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -832,11 +832,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -854,11 +854,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(Convert.ToInt16(commandDataF * 10));
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -874,11 +874,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(commandDataF);
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }
@@ -895,11 +895,11 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         {
 
             byte[] data = Util.ConvertUtil.Int16ToHex8(Convert.ToInt16(commandDataF));
-            bool flag = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
+            bool result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
                     new byte[] { commandGroup, commandType, data[0], data[1] });
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = flag;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
-            if (!flag)
+            if (!result)
             {
                 return null;
             }

@@ -373,7 +373,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
                     // bytes 5,0,7 give [10, 2, 5, 7].
                     if (instance.operation == 1)// get value
                     {
-                        int idc = 0;
+                        int keptCount = 0;
                         for (var i = 0; i < len; i++)
                         {
                             cacheLocal = rep[idx++];
@@ -381,10 +381,10 @@ namespace BmsApplication.Service.Protocol.Protocol1363
                             {
                                 instance.NetworkFunction.urlList.Add(cacheLocal.ToString());
                                 function.Add(cacheLocal);
-                                idc++;
+                                keptCount++;
                             }
                         }
-                        function[1] = idc;
+                        function[1] = keptCount;
                     }
                     else//set
                     {
