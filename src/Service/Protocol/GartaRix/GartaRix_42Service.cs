@@ -147,12 +147,12 @@ namespace BmsApplication.Service.Protocol.GartaRix
                 // Byte 9 holds the cell count. Cell voltages follow from byte 10, two bytes per
                 // cell.
                 int dataIndex = 9;
-                int cellCount = (int)rep[dataIndex];
+                int cellCount = rep[dataIndex];
                 response.num_of_cells = Convert.ToString(cellCount, 10);
                 response.cell_list = _CollectCellList(rep, cellCount, dataIndex);
                 // The pre-increment moves dataIndex to 10, and the cell block is then skipped.
                 // With 16 cells the temperature count sits at 10 + 32 = 42.
-                int TOT_TEMPs = (int)rep[(dataIndex = dataIndex + 1) + cellCount * 2];
+                int TOT_TEMPs = rep[(dataIndex = dataIndex + 1) + cellCount * 2];
                 // This variant reports one temperature fewer, because the first sensor is the MOS
                 // temperature that is split off just below.
                 response.TOT_TEMPs = Convert.ToString(TOT_TEMPs - 1, 10);
@@ -178,7 +178,7 @@ namespace BmsApplication.Service.Protocol.GartaRix
                 response.remaining_CAP = _Parse2String_uint_dot2(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], C_remaining_capacity_shift);
                 // This byte decides whether a full-capacity field follows. Only the value 2
                 // consumes two more bytes, and every later offset depends on that.
-                int user_custom = (int)rep[(dataIndex = dataIndex + 1) + cellCount * 2];
+                int user_custom = rep[(dataIndex = dataIndex + 1) + cellCount * 2];
                 response.user_costum = Convert.ToString(user_custom, 10);
                 switch (user_custom)
                 {
@@ -220,10 +220,10 @@ namespace BmsApplication.Service.Protocol.GartaRix
             response.D4SwitchFlag = (a[4] == 1) ? true : false;
             int typeOfBMS = rep[8];
             int dataIndex = 9;
-            int cellCount  = (int)rep[dataIndex];
+            int cellCount  = rep[dataIndex];
             response.num_of_cells = Convert.ToString(cellCount, 10);
             response.cell_list = _CollectCellList(rep, cellCount, dataIndex);
-            int TOT_TEMPs = (int)rep[(dataIndex = dataIndex + 1) + cellCount * 2];
+            int TOT_TEMPs = rep[(dataIndex = dataIndex + 1) + cellCount * 2];
             // Unlike the method above, all temperatures stay in TEMP_list and the count is not
             // reduced.
             response.TOT_TEMPs = Convert.ToString(TOT_TEMPs, 10);
@@ -237,7 +237,7 @@ namespace BmsApplication.Service.Protocol.GartaRix
             response.TOT_C = _Parse2String_int_dot2(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], TOT_Cshift);
             response.pack_inter_RES = _Parse2String_uint_dot1(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], 10);
             response.SOH = _Parse2String_uint_dot0(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], 1);
-            int user_custom = (int)rep[(dataIndex = dataIndex + 1) + cellCount * 2];
+            int user_custom = rep[(dataIndex = dataIndex + 1) + cellCount * 2];
             response.user_costum = Convert.ToString(user_custom, 10);
             int C_full_capacity_shift = 100;
             response.full_CAP = _Parse2String_uint_dot2(rep[(dataIndex = dataIndex + 1) + cellCount * 2], rep[(dataIndex = dataIndex + 1) + cellCount * 2], C_full_capacity_shift);
@@ -315,8 +315,7 @@ namespace BmsApplication.Service.Protocol.GartaRix
         /// </summary>
         public VStatus _GetVStatusList(byte[] rep, int beforeIndex, int afterIndex)
         {
-            byte[] _tempHexArr = { rep[beforeIndex], rep[afterIndex] };
-            int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(_tempHexArr[0], _tempHexArr[1]), 16);
+            int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(rep[beforeIndex], rep[afterIndex]), 16);
             VStatus vStatus = Protocol42Model.GetInstance()._V_status_list;
             vStatus.cell_OVV_PROT = (c[0] == 1) ? true : false;
             vStatus.cell_UNDV_PROT = (c[1] == 1) ? true : false;
@@ -365,8 +364,7 @@ namespace BmsApplication.Service.Protocol.GartaRix
         /// </summary>
         public CStatus _GetCStatusList(byte[] rep, int beforeIndex, int afterIndex)
         {
-            byte[] _tempHexArr = { rep[beforeIndex], rep[afterIndex] };
-            int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(_tempHexArr[0], _tempHexArr[1]), 16);
+            int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(rep[beforeIndex], rep[afterIndex]), 16);
             CStatus cStatus = Protocol42Model.GetInstance()._C_status_list;
             ClearCStatusList();
             cStatus.charging = (c[0] == 1) ? true : false;
@@ -384,7 +382,7 @@ namespace BmsApplication.Service.Protocol.GartaRix
             // Elements 14, 13 and 12 form a 3-bit state from 0 to 7. For example, bits 1, 0, 0
             // give 4, which is no load. ClearCStatusList above cleared the five state flags, so an
             // older state does not stay set alongside the new one; values 5 to 7 leave them all false.
-            switch ((int)(c[14] * 2 * 2 + c[13] * 2 + c[12]))
+            switch (c[14] * 2 * 2 + c[13] * 2 + c[12])
             {
                 case 0:
                     cStatus.DISCH_status = true;
@@ -439,8 +437,7 @@ namespace BmsApplication.Service.Protocol.GartaRix
         /// </summary>
         public TempStatus GetTempStatusList(byte[] rep, int beforeIndex, int afterIndex)
         {
-            byte[] _tempHexArr = { rep[beforeIndex], rep[afterIndex] };
-            int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(_tempHexArr[0], _tempHexArr[1]), 16);
+            int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(rep[beforeIndex], rep[afterIndex]), 16);
             TempStatus tempStatus = Protocol42Model.GetInstance()._TEMP_status_list;
 
             tempStatus.CHG_H_TEMP_PROT = (c[0] == 1) ? true : false;
@@ -487,8 +484,7 @@ namespace BmsApplication.Service.Protocol.GartaRix
         /// </summary>
         public WarningStatus GetWarningStatusList(byte[] rep, int beforeIndex, int afterIndex)
         {
-            byte[] _tempHexArr = { rep[beforeIndex], rep[afterIndex] };
-            int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(_tempHexArr[0], _tempHexArr[1]), 16);
+            int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(rep[beforeIndex], rep[afterIndex]), 16);
             WarningStatus warningStatus = Protocol42Model.GetInstance()._warning_status_list;
             warningStatus.rvd = false;
             warningStatus.CHG_FET_fail_alarm = (c[1] == 1) ? true : false;
@@ -534,8 +530,7 @@ namespace BmsApplication.Service.Protocol.GartaRix
         /// </summary>
         public FETStatus GetFETStatusList(byte[] rep, int beforeIndex, int afterIndex)
         {
-            byte[] _tempHexArr = { rep[beforeIndex], rep[afterIndex] };
-            int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(_tempHexArr[0], _tempHexArr[1]), 16);
+            int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(rep[beforeIndex], rep[afterIndex]), 16);
             FETStatus fetStatus = Protocol42Model.GetInstance()._FET_status_list;
             fetStatus.CHG_FET_status = (c[0] == 1) ? true : false;
             fetStatus.DISCH_FET_status = (c[1] == 1) ? true : false;
@@ -621,8 +616,7 @@ namespace BmsApplication.Service.Protocol.GartaRix
         /// </summary>
         IOStatus GetIOStatusList(byte[] rep, int beforeIndex, int afterIndex)
         {
-            byte[] _tempHexArr = { rep[beforeIndex], rep[afterIndex] };
-            int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(_tempHexArr[0], _tempHexArr[1]), 16);
+            int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(rep[beforeIndex], rep[afterIndex]), 16);
             IOStatus ioStatus = Protocol42Model.GetInstance()._IO_status_list;
             ioStatus.charger_online = (c[0] == 1) ? true : false;
             ioStatus.ACC_signal = (c[1] == 1) ? true : false;

@@ -277,7 +277,7 @@ namespace BmsApplication.Service.Protocol.GartaRix
         {
             try
             {
-                var result = new MutiPackCommonModel
+                return new MutiPackCommonModel
                 {
                     Version = Convert.ToString(rep[1], 16),
                     Address = Convert.ToString(rep[2], 16),
@@ -285,7 +285,6 @@ namespace BmsApplication.Service.Protocol.GartaRix
                     CID2 = Convert.ToString(rep[4], 16),
                     Length = ConvertUtil.Hex8toString(rep[5], rep[6])
                 };
-                return result;
             }
             catch (Exception)
             {

@@ -43,14 +43,13 @@ namespace BmsApplication.Service.Protocol.ISDN
         {
             try
             {
-                var ret = new PackCommonModel
+                return new PackCommonModel
                 {
                     Address = Convert.ToString(rep[1] & 0x7F, 16),
                     CID1 = Convert.ToString(rep[2] & 0x7F, 16),
                     CID2 = Convert.ToString(rep[3] & 0x7F, 16),
                     Length = ConvertUtil.Hex8toString(rep[5], rep[6])
                 };
-                return ret;
             }
             catch (Exception)
             {

@@ -51,8 +51,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         /// <returns></returns>
         public static byte[] SU_sent_80_Service(byte commandGroup)
         {
-            byte[] info = {commandGroup};
-            return info;
+            return new byte[] {commandGroup};
         }
 
         /// <summary>

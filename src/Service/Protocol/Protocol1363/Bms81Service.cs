@@ -61,8 +61,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         public Model.Protocol81Model SM_Response_81_Service(byte[] SM_response)
         {
             // No parsing is done here; the shared model is returned as it was last written.
-            Model.Protocol81Model response_json = Model.Protocol81Model.GetInstance();
-            return response_json;
+            return Model.Protocol81Model.GetInstance();
         }
         private static readonly object Locker = new object();
     }

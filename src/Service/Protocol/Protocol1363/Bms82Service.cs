@@ -205,8 +205,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         public Model.Protocol82Model SM_Response_82_Service(byte[] rep)
         {
             // Returns the shared model as is; the reply bytes are not read.
-            Model.Protocol82Model response_json = Model.Protocol82Model.GetInstance();
-            return response_json;
+            return Model.Protocol82Model.GetInstance();
         }
         private static readonly object Locker = new object();
     }

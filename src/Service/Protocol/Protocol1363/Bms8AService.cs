@@ -409,8 +409,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             // halves are then joined into 32 bits.
             ushort high16 = ConvertUtil.Hex8toUint10(byte1, byte2);
             ushort low16 = ConvertUtil.Hex8toUint10(byte3, byte4);
-            uint ip32_1 = ConvertUtil.Hex16Combine(high16, low16);
-            return ip32_1;
+            return ConvertUtil.Hex16Combine(high16, low16);
         }
 
         /**

@@ -31,9 +31,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         //This command 8c mainly obtain the identifier of the battery pack
         public static byte[] SU_sent_8C_Service(byte commandGroup)
         {
-            byte[] bytes = { commandGroup };
-
-            return bytes;
+            return new byte[] { commandGroup };
         }
 
         public static string GetBatID(string protocol, byte ver, byte adr, byte cid1, byte cid2, byte commandGroup)

@@ -47,7 +47,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             {
                 for (var i = commandDataI.Length; i < _idLimitLength; i++)
                 {
-                    req.Add((byte)0);
+                    req.Add(0);
                 }
             }
             return req.ToArray();
@@ -70,7 +70,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             {
                 for (var i = commandDataI.Length; i < _idLimitLength; i++)
                 {
-                    req.Add((byte)0);
+                    req.Add(0);
                 }
             }
             bool rs = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2, req.ToArray());

@@ -50,7 +50,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             {
                 for (var i = commandDataI.Length; i < _ServiceDomainLimitLen; i++)
                 {
-                    req.Add((byte)0);
+                    req.Add(0);
                 }
             }
 

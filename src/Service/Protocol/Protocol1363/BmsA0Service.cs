@@ -34,8 +34,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
         private static readonly log4net.ILog logger = LogUtil.GetLogInstance(typeof(BmsA0Service));
         public static byte[] SU_sent_A0_Service(byte commandGroup)
         {
-            byte[] RB = {commandGroup};
-            return RB;
+            return new byte[] {commandGroup};
         }
 
         private static byte[] _ModuleNetworkFunction()
@@ -336,7 +335,7 @@ namespace BmsApplication.Service.Protocol.Protocol1363
                     // right, so the high byte is read first.
                     var sp = ConvertUtil.Hex8toUint10(rep[idx++], rep[idx++]);
                     instance.NetworkFunction.server_port_list.Add(sp.ToString());
-                    function.Add((int) sp);
+                    function.Add(sp);
                     break;
                 case 7://ip addr
                     instance.NetworkFunction.ip_addr_list.Clear();
@@ -595,10 +594,8 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             instance.RTN = ConvertUtil.Bytes2HexString(rep[idx]);
             idx = 7;//position of cid2
             instance.Cid2 = ConvertUtil.Bytes2HexString(rep[idx++]);
-            byte commandCode = rep[idx++];
-            instance.commandGroup = commandCode;//the command group
-            byte operation = rep[idx++];
-            instance.operation = operation;// Operation:1 get,2 set operation
+            instance.commandGroup = rep[idx++];//the command group
+            instance.operation = rep[idx++];// Operation:1 get,2 set operation
             byte module = rep[idx++];
             instance.module = module;// # 0 module-Id for the extend module 
             switch (module)
