@@ -403,7 +403,7 @@ namespace BmsApplication.Service.Protocol.GartaRix
             foreach (var hexChar in ConvertUtil.Hex_2_Ascii(data.Skip(1).Take(len).ToArray()))
                 ascii[i++] = hexChar;
             //add CR
-            ascii[ascii.Length - 1] = 0xd;
+            ascii[ascii.Length - 1] = protocolTail;
             return ascii;
         }
 

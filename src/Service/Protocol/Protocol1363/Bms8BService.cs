@@ -242,13 +242,13 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             // All four frames are always sent. They are separate Tx calls, not one transaction, so
             // if some fail the device can be left holding a mix of old and new address bytes.
             bool trap1FirstSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
-                    new byte[] { commandGroup, (byte)0x0A, data[0], data[1] });
+                    new byte[] { commandGroup, (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.SnmpTrapAddr11, data[0], data[1] });
             bool trap1SecondSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
-                    new byte[] { commandGroup, (byte)0x0B, data[2], data[3] });
+                    new byte[] { commandGroup, (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.SnmpTrapAddr12, data[2], data[3] });
             bool trap2FirstSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
-                    new byte[] { commandGroup, (byte)0x0C, data2[0], data2[1] });
+                    new byte[] { commandGroup, (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.SnmpTrapAddr21, data2[0], data2[1] });
             bool trap2SecondSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
-                    new byte[] { commandGroup, (byte)0x0D, data2[2], data2[3] });
+                    new byte[] { commandGroup, (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.SnmpTrapAddr22, data2[2], data2[3] });
             // The non-short-circuit & combines results only after every frame has gone out. The
             // method reports success only if all four were accepted.
             bool result = trap1FirstSent & trap1SecondSent & trap2FirstSent & trap2SecondSent;
@@ -275,9 +275,9 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             // Both frames are sent even if the first is rejected, so a failure can leave half of
             // the address updated.
             bool firstSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
-                    new byte[] { commandGroup, (byte)0x0E, data[0], data[1] });
+                    new byte[] { commandGroup, (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.RemoteServerIpAddr1, data[0], data[1] });
             bool secondSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
-                    new byte[] { commandGroup, (byte)0x0F, data[2], data[3] });
+                    new byte[] { commandGroup, (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.RemoteServerIpAddr2, data[2], data[3] });
             bool result = firstSent & secondSent;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
@@ -327,9 +327,9 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             // Both halves are always sent. If only one is accepted, the stored longitude combines
             // one new half with one old half.
             bool firstSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
-                    new byte[] { commandGroup, (byte)0x11, data[0], data[1] });
+                    new byte[] { commandGroup, (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.GpsLongitudeValueH, data[0], data[1] });
             bool secondSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
-                    new byte[] { commandGroup, (byte)0x12, data[2], data[3] });
+                    new byte[] { commandGroup, (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.GpsLongitudeValueL, data[2], data[3] });
             bool result = firstSent & secondSent;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
@@ -353,9 +353,9 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             // Both halves are always sent. A partial acceptance leaves a mixed latitude on the
             // device.
             bool firstSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
-                    new byte[] { commandGroup, (byte)0x13, data[0], data[1] });
+                    new byte[] { commandGroup, (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.GpsLatitudeValueH, data[0], data[1] });
             bool secondSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
-                    new byte[] { commandGroup, (byte)0x14, data[2], data[3] });
+                    new byte[] { commandGroup, (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.GpsLatitudeValueL, data[2], data[3] });
             bool result = firstSent & secondSent;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
@@ -456,16 +456,16 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             // and frame 0x1A carries 11 70.
             byte[] data = BitConverter.GetBytes(Convert.ToUInt32(commandDataF));
             bool firstSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
-                    new byte[] { commandGroup, (byte)0x19, data[3], data[2] });
+                    new byte[] { commandGroup, (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.TotalMileageH, data[3], data[2] });
             bool secondSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
-                    new byte[] { commandGroup, (byte)0x1A, data[1], data[0] });
+                    new byte[] { commandGroup, (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.TotalMileageL, data[1], data[0] });
             // Both frames are sent before their results are combined. Success requires both to be
             // accepted.
             bool result = firstSent & secondSent;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
             // The model records the first subcommand of the pair as the command type.
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().commandType = (byte)0x19;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().commandType = (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.TotalMileageH;
             if (!result)
             {
                 return null;
@@ -484,14 +484,14 @@ namespace BmsApplication.Service.Protocol.Protocol1363
 
             byte[] data = BitConverter.GetBytes(Convert.ToUInt32(commandDataF));
             bool firstSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
-                    new byte[] { commandGroup, (byte)0x1B, data[3], data[2] });
+                    new byte[] { commandGroup, (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.TotalChargeCapH, data[3], data[2] });
             bool secondSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
-                    new byte[] { commandGroup, (byte)0x1C, data[1], data[0] });
+                    new byte[] { commandGroup, (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.TotalChargeCapL, data[1], data[0] });
             bool result = firstSent & secondSent;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
             // The first subcommand of the pair is what the model reports.
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().commandType = (byte)0x1B;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().commandType = (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.TotalChargeCapH;
             if (!result)
             {
                 return null;
@@ -509,14 +509,14 @@ namespace BmsApplication.Service.Protocol.Protocol1363
 
             byte[] data = BitConverter.GetBytes(Convert.ToUInt32(commandDataF));
             bool firstSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
-                    new byte[] { commandGroup, (byte)0x1D, data[3], data[2] });
+                    new byte[] { commandGroup, (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.TotalDischargeCapH, data[3], data[2] });
             bool secondSent = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2,
-                    new byte[] { commandGroup, (byte)0x1E, data[1], data[0] });
+                    new byte[] { commandGroup, (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.TotalDischargeCapL, data[1], data[0] });
             bool result = firstSent & secondSent;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Result = result;
             BmsApplication.Model.Protocol8A8BModel.GetInstance().Cid2 = Util.ConvertUtil.Bytes2HexString(cid2);
             // The model reports 0x1D, the first of the two subcommands.
-            BmsApplication.Model.Protocol8A8BModel.GetInstance().commandType = (byte)0x1D;
+            BmsApplication.Model.Protocol8A8BModel.GetInstance().commandType = (byte)BmsApplication.Model.Protocol8A8BModel.CommandTypeMask.TotalDischargeCapH;
             if (!result)
             {
                 return null;

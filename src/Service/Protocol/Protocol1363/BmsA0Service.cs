@@ -233,16 +233,16 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             commandInfo.Add(module);
             switch (module)
             {
-                case 1://network 
+                case (byte)ProtocolA0Model.ModuleEnum.ModuleNetwork://network 
                     _ModuleNetworkParse(function, operation, commandInfo);
                     break;
-                case 2://gps
+                case (byte)ProtocolA0Model.ModuleEnum.ModuleGps://gps
                    _ModuleGpsParse(function, operation, commandInfo);
                     break;
-                case 3://bluetooth
+                case (byte)ProtocolA0Model.ModuleEnum.ModuleBluetooth://bluetooth
                     _ModuleBluetoothParse(function, operation, commandInfo);
                     break;
-                case 4://gyro
+                case (byte)ProtocolA0Model.ModuleEnum.ModuleGyro://gyro
                     _ModuleGyroParse(function, operation, commandInfo);
                     break;
                 default:
@@ -600,16 +600,16 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             instance.module = module;// # 0 module-Id for the extend module 
             switch (module)
             {
-                case 1://network
+                case (byte)ProtocolA0Model.ModuleEnum.ModuleNetwork://network
                     _ModuleNetwork(rep, idx);
                     break;
-                case 2://gps
+                case (byte)ProtocolA0Model.ModuleEnum.ModuleGps://gps
                     _ModuleGps(rep, idx);
                     break;
-                case 3://bluetooth
+                case (byte)ProtocolA0Model.ModuleEnum.ModuleBluetooth://bluetooth
                     _ModuleBluetooth(rep, idx);
                     break;
-                case 4://gyro
+                case (byte)ProtocolA0Model.ModuleEnum.ModuleGyro://gyro
                     _ModuleGyro(rep, idx);
                     break;
                 default:
