@@ -141,9 +141,8 @@ namespace BmsApplication.Service.Protocol.GartaRix
                 response.Cid2 = "42";
                 // Byte 7 is a flag byte. Only elements 0 and 4 of its split bits are used here.
                 int[] a = ConvertUtil.HexOneSeat(rep[7], 8);
-                response.D0WarningFlag = (a[0] == 1) ? true : false;
-                response.D4SwitchFlag = (a[4] == 1) ? true : false;
-                int typeOfBMS = rep[8];
+                response.D0WarningFlag = a[0] == 1;
+                response.D4SwitchFlag = a[4] == 1;
                 // Byte 9 holds the cell count. Cell voltages follow from byte 10, two bytes per
                 // cell.
                 int dataIndex = 9;
@@ -216,9 +215,8 @@ namespace BmsApplication.Service.Protocol.GartaRix
         {
             Protocol42Model response = Model.Protocol42Model.GetInstance();
             int[] a = ConvertUtil.HexOneSeat(rep[7], 8);
-            response.D0WarningFlag = (a[0] == 1) ? true : false;
-            response.D4SwitchFlag = (a[4] == 1) ? true : false;
-            int typeOfBMS = rep[8];
+            response.D0WarningFlag = a[0] == 1;
+            response.D4SwitchFlag = a[4] == 1;
             int dataIndex = 9;
             int cellCount  = rep[dataIndex];
             response.num_of_cells = Convert.ToString(cellCount, 10);
@@ -317,22 +315,22 @@ namespace BmsApplication.Service.Protocol.GartaRix
         {
             int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(rep[beforeIndex], rep[afterIndex]), 16);
             VStatus vStatus = Protocol42Model.GetInstance()._V_status_list;
-            vStatus.cell_OVV_PROT = (c[0] == 1) ? true : false;
-            vStatus.cell_UNDV_PROT = (c[1] == 1) ? true : false;
-            vStatus.TOT_OVV_PROT = (c[2] == 1) ? true : false;
-            vStatus.TOT_UNDV_PROT = (c[3] == 1) ? true : false;
-            vStatus.cell_OVV_alarm = (c[4] == 1) ? true : false;
-            vStatus.cell_UNDV_alarm = (c[5] == 1) ? true : false;
-            vStatus.TOT_OVV_alarm = (c[6] == 1) ? true : false;
-            vStatus.TOT_UNDV_alarm = (c[7] == 1) ? true : false;
-            vStatus.V_DIF_alarm = (c[8] == 1) ? true : false;
-            vStatus.OVV_PROT_10 = (c[9] == 1) ? true : false;
-            vStatus.UNDV_PROT_10 = (c[10] == 1) ? true : false;
-            vStatus.TEMP_DIF_alarm = (c[11] == 1) ? true : false;
-            vStatus.cell_fail = (c[12] == 1) ? true : false;
-            vStatus.blown_fuse = (c[13] == 1) ? true : false;
-            vStatus.V_DIF_PROT = (c[14] == 1) ? true : false;
-            vStatus.SYS_sleep = (c[15] == 1) ? true : false;
+            vStatus.cell_OVV_PROT = c[0] == 1;
+            vStatus.cell_UNDV_PROT = c[1] == 1;
+            vStatus.TOT_OVV_PROT = c[2] == 1;
+            vStatus.TOT_UNDV_PROT = c[3] == 1;
+            vStatus.cell_OVV_alarm = c[4] == 1;
+            vStatus.cell_UNDV_alarm = c[5] == 1;
+            vStatus.TOT_OVV_alarm = c[6] == 1;
+            vStatus.TOT_UNDV_alarm = c[7] == 1;
+            vStatus.V_DIF_alarm = c[8] == 1;
+            vStatus.OVV_PROT_10 = c[9] == 1;
+            vStatus.UNDV_PROT_10 = c[10] == 1;
+            vStatus.TEMP_DIF_alarm = c[11] == 1;
+            vStatus.cell_fail = c[12] == 1;
+            vStatus.blown_fuse = c[13] == 1;
+            vStatus.V_DIF_PROT = c[14] == 1;
+            vStatus.SYS_sleep = c[15] == 1;
             return vStatus;
         }
 
@@ -367,18 +365,18 @@ namespace BmsApplication.Service.Protocol.GartaRix
             int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(rep[beforeIndex], rep[afterIndex]), 16);
             CStatus cStatus = Protocol42Model.GetInstance()._C_status_list;
             ClearCStatusList();
-            cStatus.charging = (c[0] == 1) ? true : false;
-            cStatus.discharging = (c[1] == 1) ? true : false;
-            cStatus.CHG_OC_PROT = (c[2] == 1) ? true : false;
-            cStatus.Short_circuit_PROT = (c[3] == 1) ? true : false;
-            cStatus.DISCH_OC_1_PROT = (c[4] == 1) ? true : false;
-            cStatus.DISCH_OC_2_PROT = (c[5] == 1) ? true : false;
-            cStatus.CHG_C_alarm = (c[6] == 1) ? true : false;
-            cStatus.DISCH_C_alarm = (c[7] == 1) ? true : false;
-            cStatus.OC_10 = (c[8] == 1) ? true : false;
-            cStatus.RVS_connection = (c[9] == 1) ? true : false;
+            cStatus.charging = c[0] == 1;
+            cStatus.discharging = c[1] == 1;
+            cStatus.CHG_OC_PROT = c[2] == 1;
+            cStatus.Short_circuit_PROT = c[3] == 1;
+            cStatus.DISCH_OC_1_PROT = c[4] == 1;
+            cStatus.DISCH_OC_2_PROT = c[5] == 1;
+            cStatus.CHG_C_alarm = c[6] == 1;
+            cStatus.DISCH_C_alarm = c[7] == 1;
+            cStatus.OC_10 = c[8] == 1;
+            cStatus.RVS_connection = c[9] == 1;
             cStatus.C_multiplier = 0;
-            cStatus.C_limit = (c[11] == 1) ? true : false;
+            cStatus.C_limit = c[11] == 1;
             // Elements 14, 13 and 12 form a 3-bit state from 0 to 7. For example, bits 1, 0, 0
             // give 4, which is no load. ClearCStatusList above cleared the five state flags, so an
             // older state does not stay set alongside the new one; values 5 to 7 leave them all false.
@@ -440,22 +438,22 @@ namespace BmsApplication.Service.Protocol.GartaRix
             int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(rep[beforeIndex], rep[afterIndex]), 16);
             TempStatus tempStatus = Protocol42Model.GetInstance()._TEMP_status_list;
 
-            tempStatus.CHG_H_TEMP_PROT = (c[0] == 1) ? true : false;
-            tempStatus.CHG_L_TEMP_PROT = (c[1] == 1) ? true : false;
-            tempStatus.DISCH_H_TEMP_PROT = (c[2] == 1) ? true : false;
-            tempStatus.DISCH_L_TEMP_PROT = (c[3] == 1) ? true : false;
-            tempStatus.ENV_H_TEMP_PROT = (c[4] == 1) ? true : false;
-            tempStatus.ENV_L_TEMP_PROT = (c[5] == 1) ? true : false;
-            tempStatus.MOS_H_TEMP_PROT = (c[6] == 1) ? true : false;
-            tempStatus.power_L_TEMP_PROT = (c[7] == 1) ? true : false;
-            tempStatus.CHG_H_TEMP_alarm = (c[8] == 1) ? true : false;
-            tempStatus.CHG_L_TEMP_alarm = (c[9] == 1) ? true : false;
-            tempStatus.DISCH_H_TEMP_alarm = (c[10] == 1) ? true : false;
-            tempStatus.DISCH_L_TEMP_alarm = (c[11] == 1) ? true : false;
-            tempStatus.ENV_H_TEMP_alarm = (c[12] == 1) ? true : false;
-            tempStatus.ENV_L_TEMP_alarm = (c[13] == 1) ? true : false;
-            tempStatus.MOS_H_TEMP_alarm = (c[14] == 1) ? true : false;
-            tempStatus.MOS_L_TEMP_alarm = (c[15] == 1) ? true : false;
+            tempStatus.CHG_H_TEMP_PROT = c[0] == 1;
+            tempStatus.CHG_L_TEMP_PROT = c[1] == 1;
+            tempStatus.DISCH_H_TEMP_PROT = c[2] == 1;
+            tempStatus.DISCH_L_TEMP_PROT = c[3] == 1;
+            tempStatus.ENV_H_TEMP_PROT = c[4] == 1;
+            tempStatus.ENV_L_TEMP_PROT = c[5] == 1;
+            tempStatus.MOS_H_TEMP_PROT = c[6] == 1;
+            tempStatus.power_L_TEMP_PROT = c[7] == 1;
+            tempStatus.CHG_H_TEMP_alarm = c[8] == 1;
+            tempStatus.CHG_L_TEMP_alarm = c[9] == 1;
+            tempStatus.DISCH_H_TEMP_alarm = c[10] == 1;
+            tempStatus.DISCH_L_TEMP_alarm = c[11] == 1;
+            tempStatus.ENV_H_TEMP_alarm = c[12] == 1;
+            tempStatus.ENV_L_TEMP_alarm = c[13] == 1;
+            tempStatus.MOS_H_TEMP_alarm = c[14] == 1;
+            tempStatus.MOS_L_TEMP_alarm = c[15] == 1;
             return tempStatus;
         }
 
@@ -487,21 +485,21 @@ namespace BmsApplication.Service.Protocol.GartaRix
             int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(rep[beforeIndex], rep[afterIndex]), 16);
             WarningStatus warningStatus = Protocol42Model.GetInstance()._warning_status_list;
             warningStatus.rvd = false;
-            warningStatus.CHG_FET_fail_alarm = (c[1] == 1) ? true : false;
-            warningStatus.extern_SD_fail_alarm = (c[2] == 1) ? true : false;
-            warningStatus.SPI_fail_alarm = (c[3] == 1) ? true : false;
-            warningStatus.E2P_fail_alarm = (c[4] == 1) ? true : false;
-            warningStatus.LED_alarm = (c[5] == 1) ? true : false;
-            warningStatus.Buzzer_alarm = (c[6] == 1) ? true : false;
-            warningStatus.low_BAT_alarm = (c[7] == 1) ? true : false;
-            warningStatus.MOS_H_TEMP_PROT = (c[8] == 1) ? true : false;
-            warningStatus.heating_film_fail = (c[9] == 1) ? true : false;
-            warningStatus.limit_board_fail = (c[10] == 1) ? true : false;
-            warningStatus.sampling_fail = (c[11] == 1) ? true : false;
-            warningStatus.cell_fail = (c[12] == 1) ? true : false;
-            warningStatus.NTC_fail = (c[13] == 1) ? true : false;
-            warningStatus.CHG_MOS_fail = (c[14] == 1) ? true : false;
-            warningStatus.DISCH_MOS_fail = (c[15] == 1) ? true : false;
+            warningStatus.CHG_FET_fail_alarm = c[1] == 1;
+            warningStatus.extern_SD_fail_alarm = c[2] == 1;
+            warningStatus.SPI_fail_alarm = c[3] == 1;
+            warningStatus.E2P_fail_alarm = c[4] == 1;
+            warningStatus.LED_alarm = c[5] == 1;
+            warningStatus.Buzzer_alarm = c[6] == 1;
+            warningStatus.low_BAT_alarm = c[7] == 1;
+            warningStatus.MOS_H_TEMP_PROT = c[8] == 1;
+            warningStatus.heating_film_fail = c[9] == 1;
+            warningStatus.limit_board_fail = c[10] == 1;
+            warningStatus.sampling_fail = c[11] == 1;
+            warningStatus.cell_fail = c[12] == 1;
+            warningStatus.NTC_fail = c[13] == 1;
+            warningStatus.CHG_MOS_fail = c[14] == 1;
+            warningStatus.DISCH_MOS_fail = c[15] == 1;
             return warningStatus;
         }
 
@@ -532,28 +530,28 @@ namespace BmsApplication.Service.Protocol.GartaRix
         {
             int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(rep[beforeIndex], rep[afterIndex]), 16);
             FETStatus fetStatus = Protocol42Model.GetInstance()._FET_status_list;
-            fetStatus.CHG_FET_status = (c[0] == 1) ? true : false;
-            fetStatus.DISCH_FET_status = (c[1] == 1) ? true : false;
-            fetStatus.CHG_FET_fail = (c[2] == 1) ? true : false;
-            fetStatus.DISCH_FET_fail = (c[3] == 1) ? true : false;
-            bool limit_C_1 = (c[4] == 1) ? true : false;
-            bool limit_C_2 = (c[5] == 1) ? true : false;
+            fetStatus.CHG_FET_status = c[0] == 1;
+            fetStatus.DISCH_FET_status = c[1] == 1;
+            fetStatus.CHG_FET_fail = c[2] == 1;
+            fetStatus.DISCH_FET_fail = c[3] == 1;
+            bool limit_C_1 = c[4] == 1;
+            bool limit_C_2 = c[5] == 1;
             // Elements 4 and 5 together select exactly one of four current limits. Both 0 gives
             // none, 4 alone gives 20A, 5 alone gives 10A, and both give 25A.
-            fetStatus.limit_C_none = (limit_C_1 == false && limit_C_2 == false);
-            fetStatus.limit_C_20A = (limit_C_1 == true && limit_C_2 == false);
-            fetStatus.limit_C_10A = (limit_C_1 == false && limit_C_2 == true);
-            fetStatus.limit_C_25A = (limit_C_1 == true && limit_C_2 == true);
-            fetStatus.heating_film = (c[6] == 1) ? true : false;
-            fetStatus.constant_C_MOS_status = (c[7] == 1) ? true : false;
-            fetStatus.close_4G = (c[8] == 1) ? true : false;
-            fetStatus.CHG_signal = (c[9] == 1) ? true : false;
-            fetStatus.pack_as_power = (c[10] == 1) ? true : false;
-            fetStatus.LED_alarm_status = (c[11] == 1) ? true : false;
-            fetStatus.buzzer_status = (c[12] == 1) ? true : false;
-            fetStatus.AFE_chip_fail = (c[13] == 1) ? true : false;
-            fetStatus.AFE_alarm_pin_fail = (c[14] == 1) ? true : false;
-            fetStatus.low_BAT_PROT = (c[15] == 1) ? true : false;
+            fetStatus.limit_C_none = (!limit_C_1 && !limit_C_2);
+            fetStatus.limit_C_20A = (limit_C_1 && !limit_C_2);
+            fetStatus.limit_C_10A = (!limit_C_1 && limit_C_2);
+            fetStatus.limit_C_25A = (limit_C_1 && limit_C_2);
+            fetStatus.heating_film = c[6] == 1;
+            fetStatus.constant_C_MOS_status = c[7] == 1;
+            fetStatus.close_4G = c[8] == 1;
+            fetStatus.CHG_signal = c[9] == 1;
+            fetStatus.pack_as_power = c[10] == 1;
+            fetStatus.LED_alarm_status = c[11] == 1;
+            fetStatus.buzzer_status = c[12] == 1;
+            fetStatus.AFE_chip_fail = c[13] == 1;
+            fetStatus.AFE_alarm_pin_fail = c[14] == 1;
+            fetStatus.low_BAT_PROT = c[15] == 1;
             return fetStatus;
         }
 
@@ -587,14 +585,14 @@ namespace BmsApplication.Service.Protocol.GartaRix
         {
             int[] a = ConvertUtil.HexOneSeat(rep[index], 8);
             MachineStatus machineStatus = Protocol42Model.GetInstance()._machine_status_list;
-            machineStatus.initialization = (a[0] == 1) ? true : false;
-            machineStatus.self_check = (a[1] == 1) ? true : false;
-            machineStatus.ready = (a[2] == 1) ? true : false;
-            machineStatus.DISCH = (a[3] == 1) ? true : false;
-            machineStatus.CHG = (a[4] == 1) ? true : false;
-            machineStatus.fail = (a[5] == 1) ? true : false;
-            machineStatus.power_off = (a[6] == 1) ? true : false;
-            machineStatus.factory_mode = (a[7] == 1) ? true : false;
+            machineStatus.initialization = a[0] == 1;
+            machineStatus.self_check = a[1] == 1;
+            machineStatus.ready = a[2] == 1;
+            machineStatus.DISCH = a[3] == 1;
+            machineStatus.CHG = a[4] == 1;
+            machineStatus.fail = a[5] == 1;
+            machineStatus.power_off = a[6] == 1;
+            machineStatus.factory_mode = a[7] == 1;
             return machineStatus;
         }
 
@@ -618,17 +616,17 @@ namespace BmsApplication.Service.Protocol.GartaRix
         {
             int[] c = ConvertUtil.HexOneSeat(ConvertUtil.Hex8toUint10(rep[beforeIndex], rep[afterIndex]), 16);
             IOStatus ioStatus = Protocol42Model.GetInstance()._IO_status_list;
-            ioStatus.charger_online = (c[0] == 1) ? true : false;
-            ioStatus.ACC_signal = (c[1] == 1) ? true : false;
-            ioStatus.ON_signal = (c[2] == 1) ? true : false;
-            ioStatus.aerosol_detection = (c[3] == 1) ? true : false;
-            ioStatus.batteryDischLocked = (c[4] == 1) ? true : false;
-            ioStatus.AntiTheftLocked = (c[5] == 1) ? true : false;
-            ioStatus.batteryChgLocked = (c[6] == 1) ? true : false;
-            ioStatus.pre_DISCH_MOS = (c[8] == 1) ? true : false;
-            ioStatus.crystal_oscillator_fail = (c[12] == 1) ? true : false;
-            ioStatus.EEP_fail = (c[13] == 1) ? true : false;
-            ioStatus.SystemLock = (c[15] == 1) ? true : false;
+            ioStatus.charger_online = c[0] == 1;
+            ioStatus.ACC_signal = c[1] == 1;
+            ioStatus.ON_signal = c[2] == 1;
+            ioStatus.aerosol_detection = c[3] == 1;
+            ioStatus.batteryDischLocked = c[4] == 1;
+            ioStatus.AntiTheftLocked = c[5] == 1;
+            ioStatus.batteryChgLocked = c[6] == 1;
+            ioStatus.pre_DISCH_MOS = c[8] == 1;
+            ioStatus.crystal_oscillator_fail = c[12] == 1;
+            ioStatus.EEP_fail = c[13] == 1;
+            ioStatus.SystemLock = c[15] == 1;
             return ioStatus;
         }
 

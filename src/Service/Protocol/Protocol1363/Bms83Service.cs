@@ -45,18 +45,17 @@ namespace BmsApplication.Service.Protocol.Protocol1363
             , Model.Protocol83Model.RootObject rootObject)
         {
             //发送数据帧
-            bool result = new bool(); ;
+            bool result = false;
             Model.Protocol83Model.CommandInfo commandInfo = rootObject.commandInfo;
             // Operation 1 queries and sends only group and operation; operation 2 sets and adds
             // the counter type plus a two-byte value. Any other value sends nothing, so result
             // stays false.
             if (1 == rootObject.commandInfo.Operation)
                 result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2
-                    , new byte[] { commandInfo.commandGroup, commandInfo.Operation }); ;
+                    , new byte[] { commandInfo.commandGroup, commandInfo.Operation });
             if (2 == rootObject.commandInfo.Operation)
             {
                 //控制柜设置参数
-                ConvertUtil.Int16ToHex8(commandInfo.commandType);
                 byte[] commandDataB = ConvertUtil.Int16ToHex8(commandInfo.commandDataI);
                 result = ProtocolTxRx.GetInstance().Tx(protocol, ver, adr, cid1, cid2
                              , new byte[] { commandInfo.commandGroup, commandInfo.Operation
