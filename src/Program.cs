@@ -169,9 +169,9 @@ namespace BmsApplication
             // The websocket port is passed to the page in the URL fragment, e.g. "#/?p=8888".
             string para = "#/?p=" + portNum;
             // Create a Uri object.
-            Uri uri2 = new Uri(fileStr);
+            Uri uri = new Uri(fileStr);
             // Concatenate strings to create the Uri string.
-            String uriString = uri2.AbsoluteUri + para;
+            String uriString = uri.AbsoluteUri + para;
             logger.Info(Resources.DEBUG__this_is_the_website_path__ + uriString);
             // Opens the page in Edge; this throws if msedge.exe cannot be started.
             Process.Start("msedge.exe", uriString);

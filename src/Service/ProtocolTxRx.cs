@@ -84,7 +84,7 @@ namespace BmsApplication.Service
         /// </summary>
         public static int checkProtocol()
         {
-            var tmpResult = RxTxList.ToArray();
+            var received = RxTxList.ToArray();
             try
             {
                 // Upgrade mode takes priority over every other protocol; while that status bit is
@@ -92,7 +92,7 @@ namespace BmsApplication.Service
                 if ((BmsUpGrade.status & (UInt64)PROTOCOL_STS.UPGRADE) != 0)
                 {
                     //如果是升级协议
-                    if (BmsUpGrade.GetInstance().CheckFrame(tmpResult)) 
+                    if (BmsUpGrade.GetInstance().CheckFrame(received)) 
                     {
                         logger.Info(Resources.DEBUG__Update_protocol_received);
                         BmsUpGrade.GetInstance().UpDataProcessing();
@@ -102,7 +102,7 @@ namespace BmsApplication.Service
                 }
                 else
                 {
-                    byte[] data = ProtocolOPT.getOneFrame(tmpResult, ProtocolNameEnum.ProtocolupGrade);
+                    byte[] data = ProtocolOPT.getOneFrame(received, ProtocolNameEnum.ProtocolupGrade);
                     // When the browser client has selected update, only upgrade frames are
                     // accepted, and a 1363 reply is never tried.
                     if (WebService.GetInstance().ReceivedProtocol == "update")
@@ -114,7 +114,7 @@ namespace BmsApplication.Service
                         }
                         return 1;
                     }
-                    var data1363 = BmsSc1363.CheckFrame(tmpResult);
+                    var data1363 = BmsSc1363.CheckFrame(received);
                     if (data1363 != null && WhichProtocol(data1363, ProtocolNameEnum.Protocol1363))
                     {
                         // A valid 1363 reply is what marks the last request as sent OK.
@@ -126,7 +126,7 @@ namespace BmsApplication.Service
                         return 0;
                     }
                     // Not 1363: NMEA and ISDN replies are told apart by their head.
-                    if (data1363 == null && WhichProtocol(tmpResult))
+                    if (data1363 == null && WhichProtocol(received))
                     {
                         return 0;
                     }
@@ -245,33 +245,33 @@ namespace BmsApplication.Service
             //分帧写缓冲发送
             for (int i = 1; i <= frameNumber - 1; i++)
             {
-                ArrayList ss = new ArrayList();
+                ArrayList frameBytes = new ArrayList();
                 if (UpgradeConfig.SequenceSeat == 1)
                 {
-                    ss.Add((byte)(i));
+                    frameBytes.Add((byte)(i));
                 }
                 else
                 {
-                    ss.Add((byte)(i >> 8));
-                    ss.Add((byte)(i));
+                    frameBytes.Add((byte)(i >> 8));
+                    frameBytes.Add((byte)(i));
                 }
-                // The last data frame can be shorter than 8 bytes, because ss.Count sets the CAN
-                // DLC.
+                // The last data frame can be shorter than 8 bytes, because frameBytes.Count sets
+                // the CAN DLC.
                 for (int j = 1; j <= 8 - UpgradeConfig.SequenceSeat; j++)
                 {
                     if (commandStart < len)
                     {
-                        ss.Add(request[commandStart++]);
+                        frameBytes.Add(request[commandStart++]);
                     }
                 }
-                var sendArray = ss.ToArray(typeof(byte)) as byte[];
+                var sendArray = frameBytes.ToArray(typeof(byte)) as byte[];
                 // Only the 1363-family names are sent in the data frames. For any other name, the
                 // header frame has already gone out before false is returned.
                 if (protocol == "BackupPower" || protocol == "1363_7E" || protocol == "1363")
                 {
                     _protocol1363Adr = adr;
                     _protocol1363Cid2 = cid2;
-                    CanService.CanTx(canSendId, Convert.ToByte(ss.Count), sendArray, 1, 0);   //写通讯缓冲,等待回复
+                    CanService.CanTx(canSendId, Convert.ToByte(frameBytes.Count), sendArray, 1, 0);   //写通讯缓冲,等待回复
                 }
                 else
                 {
@@ -367,18 +367,18 @@ namespace BmsApplication.Service
         /// </summary>
         public static bool WhichProtocol(byte[] data)
         {
-            bool returnStaus = false;
+            bool returnStatus = false;
             byte[] finalSendArray = null;
             int index = 65535;
             int foundIndex = 65535;
             for (int i = 0; i < ProtocolOPT.protocolHeadArray.Length; i++)
             {
-                int tindex = Array.IndexOf(data, ProtocolOPT.protocolHeadArray[i]);
-                if (tindex != -1)
+                int headIndex = Array.IndexOf(data, ProtocolOPT.protocolHeadArray[i]);
+                if (headIndex != -1)
                 {
-                    if (tindex < foundIndex)
+                    if (headIndex < foundIndex)
                     {
-                        foundIndex = tindex;
+                        foundIndex = headIndex;
                         index = i;
                     }
                 }
@@ -394,7 +394,7 @@ namespace BmsApplication.Service
                         var tmpInfo = BmsScNMEA.SmResponse(BmsScNMEA.GetOneFrame);
                         if (tmpInfo != null)
                         {
-                            returnStaus = true;
+                            returnStatus = true;
                         }
                     }
                     catch (Exception e)
@@ -412,7 +412,7 @@ namespace BmsApplication.Service
                             var tmpInfo = BmsScIsdn.SmResponse(_protocolIsdnCid1, finalSendArray);
                             if (tmpInfo != null)
                             {
-                                returnStaus = true;
+                                returnStatus = true;
                             }
                         }
                     }
@@ -425,7 +425,7 @@ namespace BmsApplication.Service
                     logger.Info("暂时不支持此协议!");
                     break;
             }
-            return returnStaus;
+            return returnStatus;
         }
 
         /// <summary>

@@ -745,9 +745,9 @@ namespace BmsApplication.Service
                     {
                         rootObject = JsonConvert.DeserializeObject<RootObject>(e.Data);
                     }
-                    catch (Exception conv42Err)
+                    catch (Exception convErr)
                     {
-                        Console.WriteLine(conv42Err);
+                        Console.WriteLine(convErr);
                         return;
                     }
                     break;

@@ -610,13 +610,13 @@ namespace BmsApplication.Util
             // 0x11, 0x0D}.
             byte[] resBytes = new byte[EMDEvtResString.Length / 2 + 1];
             resBytes[0] = 0x3E;
-            byte temp1, temp2;
+            byte high, low;
             for (int i = 0; i < EMDEvtResString.Length / 2 - 1; i++)
             {
-                temp1 = Convert.ToByte(EMDEvtResString[i * 2 + 1].ToString(), 16);
-                temp2 = Convert.ToByte(EMDEvtResString[i * 2 + 2].ToString(), 16);
+                high = Convert.ToByte(EMDEvtResString[i * 2 + 1].ToString(), 16);
+                low = Convert.ToByte(EMDEvtResString[i * 2 + 2].ToString(), 16);
 
-                resBytes[i + 1] = Hex4Combine(temp1, temp2);
+                resBytes[i + 1] = Hex4Combine(high, low);
             }
 
             resBytes[EMDEvtResString.Length / 2] = 0x0D;
@@ -638,9 +638,9 @@ namespace BmsApplication.Util
         public static byte AsciiHex2Hex(byte high, byte low)
         {
             // '1', 'A' (0x31, 0x41) gives 0x1A.
-            String tt_str = Ascii_2_String(new byte[] { high, low });
-            byte temp1 = Convert.ToByte(tt_str[0].ToString(), 16);
-            byte temp2 = Convert.ToByte(tt_str[1].ToString(), 16);
+            String text = Ascii_2_String(new byte[] { high, low });
+            byte temp1 = Convert.ToByte(text[0].ToString(), 16);
+            byte temp2 = Convert.ToByte(text[1].ToString(), 16);
 
             return Hex4Combine(temp1, temp2);
         }
@@ -686,21 +686,21 @@ namespace BmsApplication.Util
             if (iNumber < 0)
             {
                 iNumber = -iNumber;
-                string strbaohu = string.Empty;
+                string invertedBits = string.Empty;
                 //正数 取反加1
                 char[] arrCharBit = Convert.ToString(iNumber, 2).PadLeft(16, '0').ToArray(); //设置2个字节16bits
                 foreach (char c in arrCharBit)
                 {
                     if (Convert.ToInt32(c) == 48)
                     {
-                        strbaohu += "1";
+                        invertedBits += "1";
                     }
                     else
                     {
-                        strbaohu += "0";
+                        invertedBits += "0";
                     }
                 }
-                strResult = Convert.ToString(Convert.ToInt32(strbaohu, 2) + 1, 16).ToUpper();
+                strResult = Convert.ToString(Convert.ToInt32(invertedBits, 2) + 1, 16).ToUpper();
             }
 
             return strResult;

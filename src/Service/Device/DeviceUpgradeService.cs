@@ -113,18 +113,18 @@ namespace BmsApplication.Service.Device
             int length, byte[] crc)
         {
             const uint canId = 0x1003F07E;
-            var upgradeDate = new byte[8];
-            byte[] temp;
-            upgradeDate[0] = (byte) cmd;
+            var upgradeData = new byte[8];
+            byte[] serialNoBytes;
+            upgradeData[0] = (byte) cmd;
             switch (cmd)
             {
                 case UpGradeModel.BinDataCmd_Enum.PackNo:
-                    temp = ConvertUtil.Int16ToHex8(serialNo);
-                    upgradeDate[1] = temp[0];
-                    upgradeDate[2] = temp[1];
+                    serialNoBytes = ConvertUtil.Int16ToHex8(serialNo);
+                    upgradeData[1] = serialNoBytes[0];
+                    upgradeData[2] = serialNoBytes[1];
                     break;
                 case UpGradeModel.BinDataCmd_Enum.FrameNo:
-                    upgradeDate[0] = (byte) serialNo;
+                    upgradeData[0] = (byte) serialNo;
                     // NOTE: 判断帧长度，不足部分相应位置填充0xFF，满载时时直接COPY数据
                     int j;
                     // Copies buffer[1] up to buffer[length-1] into the same positions and fills
@@ -132,16 +132,16 @@ namespace BmsApplication.Service.Device
                     // buffer is not copied, because the frame number sits there.
                     for (j = 1; j < length; ++j)
                     {
-                        upgradeDate[j] = buffer[j];
+                        upgradeData[j] = buffer[j];
                     }
                     for (; j < 8; ++j)
                     {
-                        upgradeDate[j] = 0xFF;
+                        upgradeData[j] = 0xFF;
                     }
                     break;
                 case UpGradeModel.BinDataCmd_Enum.PackCrc:
-                    upgradeDate[1] = crc[0];
-                    upgradeDate[2] = crc[1];
+                    upgradeData[1] = crc[0];
+                    upgradeData[2] = crc[1];
                     break;
                 case UpGradeModel.BinDataCmd_Enum.Serial:
                     break;
@@ -156,7 +156,7 @@ namespace BmsApplication.Service.Device
                     SerialUpGradeService._carTx(canId, SerialUpGradeService.FrameLen + 2, buffer);
                     break;
                 case 2:
-                    CanService.CanTx(canId, 8, upgradeDate, 1, 0);
+                    CanService.CanTx(canId, 8, upgradeData, 1, 0);
                     break;
                 default:
                     break;
@@ -194,9 +194,9 @@ namespace BmsApplication.Service.Device
         /// </summary>
         public static int BmsStartUpDateFunc(byte[] buffer, int len)
         {
-            var temp = UpGradeModel.CanCmd.CMD_RestRtn.Take(len).ToArray();
-            var buffer1= buffer.Take(len).ToArray();
-            if (temp.SequenceEqual(buffer1))
+            var expected = UpGradeModel.CanCmd.CMD_RestRtn.Take(len).ToArray();
+            var received= buffer.Take(len).ToArray();
+            if (expected.SequenceEqual(received))
             {
                 logger.Info("BMS->PC 复位成功");
                 return ErrorCode.EOK;
@@ -262,8 +262,8 @@ namespace BmsApplication.Service.Device
         /// </summary>
         public static int BmsSentOverCmdFunc(byte[] buffer)
         {
-            var temp1 = UpGradeModel.CanCmd.CMD_DoneRtn.Take(buffer.Length).ToArray();
-            var temp2 = buffer.Take(3).ToArray();
+            var expected = UpGradeModel.CanCmd.CMD_DoneRtn.Take(buffer.Length).ToArray();
+            var received = buffer.Take(3).ToArray();
             logger.Info("BMS->PC END");
 
             if (buffer.Length < 4)
@@ -272,9 +272,7 @@ namespace BmsApplication.Service.Device
                 return ErrorCode.ERROR;
             }
 
-            var temp = temp1.SequenceEqual(temp2);
-
-            if (temp)
+            if (expected.SequenceEqual(received))
             {
                 if (buffer[3] == (int) UpGradeModel.Info2Msg.EOK)
                 {

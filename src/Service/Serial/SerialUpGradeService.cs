@@ -55,14 +55,14 @@ namespace BmsApplication.Service.Serial
             buf.Add(soi);
             buf.Add(addr);
 
-            var array = BitConverter.GetBytes(id);
+            var idBytes = BitConverter.GetBytes(id);
             // The id is forced to big-endian on the wire whatever the host byte order.
             if (BitConverter.IsLittleEndian)
             {
-                Array.Reverse(array);
+                Array.Reverse(idBytes);
             }
 
-            foreach (var t in array)
+            foreach (var t in idBytes)
             {
                 buf.Add(t);
             }
