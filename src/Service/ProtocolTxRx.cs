@@ -290,8 +290,8 @@ namespace BmsApplication.Service
          * <summary>从报文中读取帧ID</summary>
          */
         private static uint _getFrameId(byte[] receiveData) {
-            int pyload = 2;
-            return BitConverter.ToUInt32(new byte[] { receiveData[pyload + 3], receiveData[pyload + 2], receiveData[pyload + 1], receiveData[pyload] }, 0);
+            int idOffset = 2;
+            return BitConverter.ToUInt32(new byte[] { receiveData[idOffset + 3], receiveData[idOffset + 2], receiveData[idOffset + 1], receiveData[idOffset] }, 0);
         }
 
         public void OpenComEvent(object sender, SerialPortEventArgs e)
@@ -368,7 +368,7 @@ namespace BmsApplication.Service
         public static bool WhichProtocol(byte[] data)
         {
             bool returnStatus = false;
-            byte[] finalSendArray = null;
+            byte[] frame = null;
             int index = 65535;
             int foundIndex = 65535;
             for (int i = 0; i < ProtocolOPT.protocolHeadArray.Length; i++)
@@ -403,13 +403,13 @@ namespace BmsApplication.Service
                     }
                     break;
                 case 2:
-                    finalSendArray = ProtocolOPT.getOneFrame(data, ProtocolOPT.protocolHeadArray[index],
+                    frame = ProtocolOPT.getOneFrame(data, ProtocolOPT.protocolHeadArray[index],
                         ProtocolOPT.protocolHeadTail[index]);
                     try
                     {
-                        if (BmsScIsdn.CheckRtn(finalSendArray))
+                        if (BmsScIsdn.CheckRtn(frame))
                         {
-                            var tmpInfo = BmsScIsdn.SmResponse(_protocolIsdnCid1, finalSendArray);
+                            var tmpInfo = BmsScIsdn.SmResponse(_protocolIsdnCid1, frame);
                             if (tmpInfo != null)
                             {
                                 returnStatus = true;
@@ -471,13 +471,13 @@ namespace BmsApplication.Service
                     // Upgrade frame layout: a 4-byte ID at offset 2, a big-endian 16-bit length at
                     // offset 6, and the payload from offset 8. A short frame throws, is logged,
                     // and returns false.
-                    byte pLenght = 8;
-                    int index = 6;
+                    byte payloadOffset = 8;
+                    int lengthOffset = 6;
                     try
                     {
                         
-                        uint res = _getFrameId(originalData);
-                        byte[] pLen = new byte[2] { originalData[index], originalData[index + 1] };
+                        uint frameId = _getFrameId(originalData);
+                        byte[] pLen = new byte[2] { originalData[lengthOffset], originalData[lengthOffset + 1] };
                         if (BitConverter.IsLittleEndian)
                         {
                             Array.Reverse(pLen);
@@ -485,8 +485,8 @@ namespace BmsApplication.Service
                         short len = BitConverter.ToInt16(pLen, 0);
                         // Take stops at the end of the array, so a length field larger than the
                         // rest of the frame yields a shorter payload rather than an exception.
-                        byte[] pData = originalData.Skip(pLenght).Take(len).ToArray();
-                        returnStatus = SerialUpGradeProcessService.CheckFrame((UpGradeModel.ID_BMS_Enum)res, pData);
+                        byte[] pData = originalData.Skip(payloadOffset).Take(len).ToArray();
+                        returnStatus = SerialUpGradeProcessService.CheckFrame((UpGradeModel.ID_BMS_Enum)frameId, pData);
                         if (returnStatus)
                         {
                             logger.Info("Check Frame success!");

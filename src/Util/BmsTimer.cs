@@ -39,7 +39,7 @@ namespace BmsApplication.Util
         /// Runs on a thread-pool thread. Exit code is 0 even when shutting down for lack of a
         /// connection.
         /// </summary>
-        private static void Display(Object state)
+        private static void CheckConnection(Object state)
         {
             if (!WebService.GetInstance().ConnectionFlag)
             {
@@ -54,8 +54,8 @@ namespace BmsApplication.Util
         }
 
         /// <summary>
-        /// Double-checked lock so only one timer exists at a time. Once Display disposes it and
-        /// nulls the field, a later call creates a new one.
+        /// Double-checked lock so only one timer exists at a time. Once CheckConnection disposes it
+        /// and nulls the field, a later call creates a new one.
         /// </summary>
         private static Timer TimerGetInstance()
         {
@@ -67,7 +67,7 @@ namespace BmsApplication.Util
                     {
                         // First check after 60 seconds, then every 2 seconds until a check finds
                         // the connection up.
-                        _exitProgramTimer = new Timer(Display, "Processing timer event", 60 * OneSec, 2 * OneSec);
+                        _exitProgramTimer = new Timer(CheckConnection, "Processing timer event", 60 * OneSec, 2 * OneSec);
                     }
                 }
             }

@@ -344,9 +344,9 @@ namespace BmsApplication.Util
         {
             // arr[0] is the most significant byte: {0x12, 0x34} gives 0x1234. Needs at least two
             // elements.
-            byte Hex_L = arr[0];
-            byte Hex_H = arr[1];
-            return Hex8toUint10(Hex_L, Hex_H);
+            byte hexHigh = arr[0];
+            byte hexLow = arr[1];
+            return Hex8toUint10(hexHigh, hexLow);
         }
 
         /// <summary>
@@ -393,12 +393,12 @@ namespace BmsApplication.Util
             
         }
 
-        public static uint ToUInt32(byte[] littleEnd)
+        public static uint ToUInt32(byte[] bigEndian)
         {
             // Reversing before BitConverter makes the first byte most significant on a
             // little-endian host: {0x12, 0x34, 0x56, 0x78} gives 0x12345678. Only the last four
             // bytes are used.
-            var r = littleEnd.Reverse();
+            var r = bigEndian.Reverse();
             return BitConverter.ToUInt32(r.ToArray(), 0);
         }
 
