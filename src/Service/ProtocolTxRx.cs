@@ -357,7 +357,7 @@ namespace BmsApplication.Service
         public uint generateCanId(byte addr, byte cid2)
         {
             return ConvertUtil.Hex16Combine(
-                    ConvertUtil.Hex8Combine((byte) 0x10, cid2),
+                    ConvertUtil.Hex8Combine(0x10, cid2),
                     ConvertUtil.Hex8Combine(addr, CommonConstant.ProtocolHead));
         }
 

@@ -25,7 +25,6 @@ namespace BmsApplication.Service
         {
             string msg = "";
             PageResponse<HistoryRecordsModel> histories = new PageResponse<HistoryRecordsModel>();
-            List<Protocol42Response> res = new List<Protocol42Response>();
 
             try // 根据提供的时间范围、起始页码和每页大小，从数据库中查询指定数量的记录，并将查询结果封装成 JSON 格式的响应返回
             {

@@ -388,8 +388,7 @@ namespace BmsApplication.Util
         {
             ushort h = (ushort)((hexHigh1 << 8) | hexHigh2);
             ushort l = (ushort)((hexLow1 << 8) | hexLow2);
-            uint dLong = (uint)((h << 16) | l);
-            return dLong;
+            return (uint)((h << 16) | l);
             
         }
 
@@ -468,8 +467,7 @@ namespace BmsApplication.Util
         static public String HexString2String(string hex)
         {
             byte[] raw = FromHex(hex);
-            var str = Encoding.Default.GetString(raw);
-            return str;
+            return Encoding.Default.GetString(raw);
         }
 
         /// <summary>
@@ -715,9 +713,7 @@ namespace BmsApplication.Util
             byte[] byteArr = new byte[2] { 0, 0 };
             if (number < 0)
             {
-                String strtemp = "";
-
-                strtemp = NegativeToHexString(number);
+                String strtemp = NegativeToHexString(number);
                 //定义BYTE类型的变量，与高位字节交换
                 byteArr[0] = Convert.ToByte(strtemp.Substring(0,2),16);
                 byteArr[1] = Convert.ToByte(strtemp.Substring(2,2),16);

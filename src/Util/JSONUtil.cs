@@ -137,7 +137,7 @@ namespace BmsApplication.Util
             {
                 using (StreamReader sr = new StreamReader(fs, Encoding.UTF8))
                 {
-                    s = sr.ReadToEnd().ToString();
+                    s = sr.ReadToEnd();
                 }
             }
             return s;

@@ -93,8 +93,7 @@ namespace BmsApplication.Util
             // symbols are not available.
             StackTrace st = new StackTrace(1, true);
             StackFrame sf = st.GetFrame(0);
-            string fileName = sf.GetFileName();
-            return fileName; 
+            return sf.GetFileName(); 
         }
     }
 #pragma warning restore CS1591

@@ -287,10 +287,10 @@ namespace BmsApplication.Service.Device
                 {
                     return ErrorCode.ETIMEOUT;
                 }
-                return (int) ErrorCode.EOK;
+                return ErrorCode.EOK;
 
             }
-            return (int) ErrorCode.ERROR;
+            return ErrorCode.ERROR;
         }
         #endregion
 

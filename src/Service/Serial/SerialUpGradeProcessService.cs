@@ -500,12 +500,12 @@ namespace BmsApplication.Service.Serial
         {
             if (_isStatus(0))
             {
-                return (int) ErrorCode.EOK;
+                return ErrorCode.EOK;
             }
 
             if (_IsInputStatus(1024))
             {
-                return (int) ErrorCode.EBUSY;
+                return ErrorCode.EBUSY;
             }
 
             if (_IsInputStatus(512))
@@ -533,17 +533,17 @@ namespace BmsApplication.Service.Serial
             var packNoOk = _isStatus(4096);
             if (UpGradeModel.Param.UpdateStatus == 0)
             {
-                return (int) ErrorCode.EOK;
+                return ErrorCode.EOK;
             }
 
             if (_isStatus(0))
             {
-                return (int) ErrorCode.EOK;
+                return ErrorCode.EOK;
             }
 
             if (_IsInputStatus(1024))
             {
-                return (int) ErrorCode.EBUSY;
+                return ErrorCode.EBUSY;
             }
 
             // The checks run in sequence with no early return, so one poll can act on several

@@ -71,7 +71,7 @@ namespace BmsApplication.Service.Serial
             buf.Add((byte) (bufLen & 0xff));
             for (var i = 0; i < bufLen; i++)
             {
-                buf.Add((byte) (info[i]));
+                buf.Add(info[i]);
             }
 
             // The CRC covers everything from soi through the data. It is sent low byte first as

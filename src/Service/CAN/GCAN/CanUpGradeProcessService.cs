@@ -71,8 +71,7 @@ namespace BmsApplication.Service.CAN.GCAN
         {
             // Clears only the given bits by ANDing with their complement, and leaves every other
             // flag in UpdateStatus as it is.
-            var temp = ~status;
-            UpGradeModel.Param.UpdateStatus &= temp;
+            UpGradeModel.Param.UpdateStatus &= ~status;
         }
 
         private static void _setStatus(ulong status)
