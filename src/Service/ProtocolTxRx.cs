@@ -158,10 +158,10 @@ namespace BmsApplication.Service
         public bool Tx(string protocol, byte ver, byte adr, byte cid1, byte cid2, byte[] commandInfo) {
             bool success = false;   //发送是否成功
             switch(DeviceTypeService.GetDeviceType()) {
-                case 1:
+                case (int)DeviceTypeModel.DeviceTypeEnum.SerialEnum:
                     success = _protocolTxSerial(protocol, ver, adr, cid1, cid2, commandInfo);
                     break;
-                case 2:
+                case (int)DeviceTypeModel.DeviceTypeEnum.CanEnum:
                     success = _protocolTxCan(protocol, ver, adr, cid1, cid2, commandInfo);
                     break;
                 default:
@@ -385,7 +385,7 @@ namespace BmsApplication.Service
             }
             switch (index)
             {
-                case 1:
+                case (int)ProtocolNameEnum.ProtocolNMEA:
                     // NMEA parses from its own GetOneFrame source rather than from data; here
                     // RxTxList is only logged.
                     logger.Info(Encoding.Default.GetString(RxTxList.ToArray()));
@@ -402,7 +402,7 @@ namespace BmsApplication.Service
                         logger.Error(e);
                     }
                     break;
-                case 2:
+                case (int)ProtocolNameEnum.ProtocolISDN:
                     frame = ProtocolOPT.getOneFrame(data, ProtocolOPT.protocolHeadArray[index],
                         ProtocolOPT.protocolHeadTail[index]);
                     try

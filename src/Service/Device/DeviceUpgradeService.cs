@@ -39,13 +39,13 @@ namespace BmsApplication.Service.Device
         public static void PcStartParallelUpDateFunc(byte address)
         {
             SerialUpGradeService.Addr = address;
-            var canId = 0x1080F07E;
+            var canId = (uint)UpGradeModel.ID_PC_Enum.PCStartParallelUpDate;
             var buffer = new byte[] {0x01};
             var deviceType = DeviceTypeService.GetDeviceType();
             switch (deviceType)
             {
-                case 1:
-                    SerialUpGradeService._carTx((uint)canId, 1, buffer);
+                case (int)DeviceTypeModel.DeviceTypeEnum.SerialEnum:
+                    SerialUpGradeService._carTx(canId, 1, buffer);
                     break;
                 default:
                     break;
@@ -59,16 +59,16 @@ namespace BmsApplication.Service.Device
         public static void PcStartUpDateFunc(byte address)
         {
             SerialUpGradeService.Addr = address;
-            var canId = 0x1001F07E;
+            var canId = (uint)UpGradeModel.ID_PC_Enum.PCStartUpDate;
             var buffer = UpGradeModel.CanCmd.CMD_Rest;
             var deviceType = DeviceTypeService.GetDeviceType();
             switch (deviceType)
             {
-                case 1:
-                    SerialUpGradeService._carTx((uint)canId, 2, buffer);
+                case (int)DeviceTypeModel.DeviceTypeEnum.SerialEnum:
+                    SerialUpGradeService._carTx(canId, 2, buffer);
                     break;
-                case 2:
-                    CanService.CanTx((uint)canId, 8, buffer, 1, 0);
+                case (int)DeviceTypeModel.DeviceTypeEnum.CanEnum:
+                    CanService.CanTx(canId, 8, buffer, 1, 0);
                     break;
                 default:
                     break;
@@ -81,7 +81,7 @@ namespace BmsApplication.Service.Device
         /// </summary>
         public static void PcSentBinSizeFunc()
         {
-            const int canId = 0x1002F07E;
+            const uint canId = (uint)UpGradeModel.ID_PC_Enum.PCSentBinSize;
             var buffer = new byte[8];
             var ret = ConvertUtil.Int16ToHex8(UpGradeModel.Param.EachFrameLength);
             buffer[0] = ret[0];
@@ -93,10 +93,10 @@ namespace BmsApplication.Service.Device
             var deviceType = DeviceTypeService.GetDeviceType();
             switch (deviceType)
             {
-                case 1:
+                case (int)DeviceTypeModel.DeviceTypeEnum.SerialEnum:
                     SerialUpGradeService._carTx(canId, 4, buffer);
                     break;
-                case 2:
+                case (int)DeviceTypeModel.DeviceTypeEnum.CanEnum:
                     CanService.CanTx(canId, 8, buffer, 1, 0);
                     break;
                 default:
@@ -112,7 +112,7 @@ namespace BmsApplication.Service.Device
         public static void PcSentBinDataFunc(UpGradeModel.BinDataCmd_Enum cmd, int serialNo, byte[] buffer,
             int length, byte[] crc)
         {
-            const uint canId = 0x1003F07E;
+            const uint canId = (uint)UpGradeModel.ID_PC_Enum.PCSentBinData;
             var upgradeData = new byte[8];
             byte[] serialNoBytes;
             upgradeData[0] = (byte) cmd;
@@ -152,10 +152,10 @@ namespace BmsApplication.Service.Device
             var deviceType = DeviceTypeService.GetDeviceType();
             switch (deviceType)
             {
-                case 1:
+                case (int)DeviceTypeModel.DeviceTypeEnum.SerialEnum:
                     SerialUpGradeService._carTx(canId, SerialUpGradeService.FrameLen + 2, buffer);
                     break;
-                case 2:
+                case (int)DeviceTypeModel.DeviceTypeEnum.CanEnum:
                     CanService.CanTx(canId, 8, upgradeData, 1, 0);
                     break;
                 default:
@@ -169,16 +169,16 @@ namespace BmsApplication.Service.Device
         /// </summary>
         public static void PcSentOverCmdFunc()
         {
-            var canId = 0x1004F07E;
+            var canId = (uint)UpGradeModel.ID_PC_Enum.PCSentOverCmd;
             var buffer = UpGradeModel.CanCmd.CMD_Done;
             var deviceType = DeviceTypeService.GetDeviceType();
             switch (deviceType)
             {
-                case 1:
-                    SerialUpGradeService._carTx((uint)canId, 3, buffer);
+                case (int)DeviceTypeModel.DeviceTypeEnum.SerialEnum:
+                    SerialUpGradeService._carTx(canId, 3, buffer);
                     break;
-                case 2:
-                    CanService.CanTx((uint)canId, 8, buffer, 1, 0);
+                case (int)DeviceTypeModel.DeviceTypeEnum.CanEnum:
+                    CanService.CanTx(canId, 8, buffer, 1, 0);
                     break;
                 default:
                     break;

@@ -265,7 +265,7 @@ namespace BmsApplication.Service.UpGrade
                     }
                     else
                     {
-                        Sent2WebSocketMsg(2, -1, true);
+                        Sent2WebSocketMsg(UpGradeModel.WsRecResult.Next, -1, true);
                         status = 0;
                     }
                 }
@@ -398,7 +398,7 @@ namespace BmsApplication.Service.UpGrade
             UpGradeModel.Param.UpdateAddr = (byte)adr;
             Thread.Sleep(200);
             UpGradeModel.Param.UpdateStatus = command.WAIT;
-            UpGradeModel.BtnStatus.CurStatus = 1;
+            UpGradeModel.BtnStatus.CurStatus = UpGradeModel.BtnStatus.StartUpgrade;
 
             BmsBps.sentDelay = commandInfo.sentDelay;
 
@@ -421,13 +421,13 @@ namespace BmsApplication.Service.UpGrade
                         }
                     }
                     int deviceType = DeviceTypeService.GetDeviceType();
-                    if (deviceType == 1)
+                    if (deviceType == (int)DeviceTypeModel.DeviceTypeEnum.SerialEnum)
                     {
                         SendReadFile = new Thread(SendBinFileThread);         //初始化线程
                         SendReadFile.IsBackground = true;
                         SendReadFile.Start();
                     }
-                    else if (deviceType == 2)
+                    else if (deviceType == (int)DeviceTypeModel.DeviceTypeEnum.CanEnum)
                     {
                         SendReadFile = new Thread(CanSendBinFileThread);         //初始化线程
                         SendReadFile.IsBackground = true;
@@ -559,7 +559,7 @@ namespace BmsApplication.Service.UpGrade
                         UpLoadData[j++] = FileOpt.publicParams.BinChar[framNum * UpDateParam.EachFrameLength + i];
                     }
 
-                    Sent2WebSocketMsg(2, framNum, true);
+                    Sent2WebSocketMsg(UpGradeModel.WsRecResult.Next, framNum, true);
 
                     if ((UpDateParam.UpdataStatus & command.RecOk) != 0)
                     {
@@ -616,7 +616,7 @@ namespace BmsApplication.Service.UpGrade
                 logger.Info(FileOpt.publicParams.TotalPack.ToString() + "/" + UpDateParam.UpdateCount.ToString());
                 if (UpDateParam.UpdateCount == FileOpt.publicParams.TotalPack)
                 {
-                    Sent2WebSocketMsg(2, UpDateParam.UpdateCount - 1, true);
+                    Sent2WebSocketMsg(UpGradeModel.WsRecResult.Next, UpDateParam.UpdateCount - 1, true);
                     UpDateParam.UpdataStatus = command.Run;
                     status = command.Run;
                 }
