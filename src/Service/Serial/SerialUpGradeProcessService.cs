@@ -62,7 +62,7 @@ namespace BmsApplication.Service.Serial
 
         private static void _clearStatusAll()
         {
-            UpGradeModel.Param.UpdateStatus = 0;
+            UpGradeModel.Param.UpdateStatus = UpGradeModel.UpDateStatus_Enum.Blank.Value;
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace BmsApplication.Service.Serial
         /// </summary>
         private static void _setStatus(ulong status)
         {
-            _clearStatus(1024);
+            _clearStatus(UpGradeModel.UpDateStatus_Enum.BMSDateOverOk.Value);
             UpGradeModel.Param.UpdateStatus |= status;
         }
 
@@ -89,7 +89,7 @@ namespace BmsApplication.Service.Serial
         /// </summary>
         private static bool _isStatus(ulong status)
         {
-            if (status == 0)
+            if (status == UpGradeModel.UpDateStatus_Enum.Blank.Value)
             {
                 if (UpGradeModel.Param.UpdateStatus == status)
                 {
@@ -149,7 +149,7 @@ namespace BmsApplication.Service.Serial
             UpGradeModel.Param.UpdateCount = 0;
             UpGradeModel.Param.UpdateSubCount = 0;
             _clearStatusAll();
-            _setStatus(1);
+            _setStatus(UpGradeModel.UpDateStatus_Enum.ShakeHand.Value);
             DeviceUpGradeService.PcSentBinSizeFunc();
             return true;
         }
@@ -164,7 +164,7 @@ namespace BmsApplication.Service.Serial
 
             // The size reply is accepted only after the start has been acknowledged (bit 1), which
             // keeps the handshake in order.
-            if (_isStatus(1))
+            if (_isStatus(UpGradeModel.UpDateStatus_Enum.ShakeHand.Value))
             {
                 _clearStatus(256);
                 _setStatus(2);
@@ -191,7 +191,7 @@ namespace BmsApplication.Service.Serial
             if (DeviceUpGradeService.BmsSentBinDataFunc(data) > 0)
             {
                 logger.Info("BMS return abnormal frame remain same");
-                _setStatus(512);
+                _setStatus(UpGradeModel.UpDateStatus_Enum.AckErr.Value);
                 return SendToServer();
             }
 
@@ -201,15 +201,15 @@ namespace BmsApplication.Service.Serial
             if (FileOpt.publicParams.TotalPack == UpGradeModel.Param.UpdateCount + 1)
             {
                 //send the "over" cmd
-                _setStatus(1024);
+                _setStatus(UpGradeModel.UpDateStatus_Enum.BMSDateOverOk.Value);
                 DeviceUpGradeService.PcSentOverCmdFunc();
             }
             else
             {
                 //send next pack bin
                 UpGradeModel.Param.UpdateCount++;
-                _clearStatus(1024);
-                _setStatus(4096);
+                _clearStatus(UpGradeModel.UpDateStatus_Enum.BMSDateOverOk.Value);
+                _setStatus(UpGradeModel.UpDateStatus_Enum.FrameNo.Value);
                 logger.Info("PackNo OK");
                 return SendToServer();
             }
@@ -223,7 +223,7 @@ namespace BmsApplication.Service.Serial
             logger.Info(DateTime.Now + ":" + DateTime.Now.Millisecond + "    ");
             // Sets the waiting bit before the checks, so an early false return still leaves the
             // state as waiting.
-            _setStatus(1024);
+            _setStatus(UpGradeModel.UpDateStatus_Enum.BMSDateOverOk.Value);
             if (FileOpt.publicParams.TotalPack != UpGradeModel.Param.UpdateCount + 1)
             {
                 return false;
@@ -269,7 +269,7 @@ namespace BmsApplication.Service.Serial
                 return false;
             }
 
-            if (UpGradeModel.Param.UpdateStatus == 0)
+            if (UpGradeModel.Param.UpdateStatus == UpGradeModel.UpDateStatus_Enum.Blank.Value)
             {
                 logger.Info("None-UpdateStatus");
                 return false;
@@ -297,8 +297,8 @@ namespace BmsApplication.Service.Serial
             // exception is logged in CheckFrame and false is returned.
             UpGradeModel.Param.UpdateCount = ConvertUtil.Hex8Combine(data[0], data[1]);
             UpGradeModel.Param.TotalPack = ConvertUtil.Hex8Combine(data[2], data[3]);
-            _clearStatus(1024);
-            _setStatus(4096);
+            _clearStatus(UpGradeModel.UpDateStatus_Enum.BMSDateOverOk.Value);
+            _setStatus(UpGradeModel.UpDateStatus_Enum.FrameNo.Value);
 
             BmsUpGrade.GetInstance()
                 .Sent2WebSocketMsg((byte) ClientCmd.CurrentVersion, UpGradeModel.Param.TotalPack + 1,
@@ -332,7 +332,7 @@ namespace BmsApplication.Service.Serial
             }
 
             // Any incoming frame ends the wait for a reply before it is dispatched.
-            _clearStatus(1024);
+            _clearStatus(UpGradeModel.UpDateStatus_Enum.BMSDateOverOk.Value);
             try
             {
                 switch (Bms2Pc)
@@ -381,7 +381,7 @@ namespace BmsApplication.Service.Serial
         {
             DeviceUpGradeService.PcStartUpDateFunc(adr);
             _clearStatusAll();
-            _setStatus(1024);
+            _setStatus(UpGradeModel.UpDateStatus_Enum.BMSDateOverOk.Value);
             return null;
         }
 
@@ -401,13 +401,13 @@ namespace BmsApplication.Service.Serial
         {
             // Consumes the "packet accepted" bit on every query, so it is seen at most once per
             // poll.
-            _clearStatus(4096);
+            _clearStatus(UpGradeModel.UpDateStatus_Enum.FrameNo.Value);
 
             switch (InputStatus)
             {
-                case 1:
+                case UpGradeModel.UpDateStatus_Enum.ShakeHand.Value:
                 {
-                    if (_checkStatus(1))
+                    if (_checkStatus(UpGradeModel.UpDateStatus_Enum.ShakeHand.Value))
                     {
                         return true;
                     }
@@ -434,20 +434,20 @@ namespace BmsApplication.Service.Serial
 
                     break;
                 }
-                case 1024:
+                case UpGradeModel.UpDateStatus_Enum.BMSDateOverOk.Value:
                 {
-                    if (_isStatus(1024))
+                    if (_isStatus(UpGradeModel.UpDateStatus_Enum.BMSDateOverOk.Value))
                     {
                         return true;
                     }
 
                     break;
                 }
-                case 512:
+                case UpGradeModel.UpDateStatus_Enum.AckErr.Value:
                 {
-                    if (_isStatus(512))
+                    if (_isStatus(UpGradeModel.UpDateStatus_Enum.AckErr.Value))
                     {
-                        _clearStatus(1024);
+                        _clearStatus(UpGradeModel.UpDateStatus_Enum.BMSDateOverOk.Value);
                         return true;
                     }
 
@@ -487,7 +487,7 @@ namespace BmsApplication.Service.Serial
 
             DeviceUpGradeService.PcSentBinDataFunc(UpGradeModel.BinDataCmd_Enum.Serial, frameNo, sendframe.ToArray(),
                 8, new byte[0]);
-            _setStatus(1024);
+            _setStatus(UpGradeModel.UpDateStatus_Enum.BMSDateOverOk.Value);
             return 0;
         }
 
@@ -498,20 +498,20 @@ namespace BmsApplication.Service.Serial
         /// </summary>
         public static int Update()
         {
-            if (_isStatus(0))
+            if (_isStatus(UpGradeModel.UpDateStatus_Enum.Blank.Value))
             {
                 return ErrorCode.EOK;
             }
 
-            if (_IsInputStatus(1024))
+            if (_IsInputStatus(UpGradeModel.UpDateStatus_Enum.BMSDateOverOk.Value))
             {
                 return ErrorCode.EBUSY;
             }
 
-            if (_IsInputStatus(512))
+            if (_IsInputStatus(UpGradeModel.UpDateStatus_Enum.AckErr.Value))
             {
                 logger.Info("UpGradeModel.Command.Error");
-                _clearStatus(512);
+                _clearStatus(UpGradeModel.UpDateStatus_Enum.AckErr.Value);
                 if (UpGradeModel.Param.UpdateCount == 0)
                 {
                     UpGradeModel.Param.UpdateCount = 0;
@@ -530,27 +530,27 @@ namespace BmsApplication.Service.Serial
         public static int UpdateParallel()
         {
             // Every _IsInputStatus call below clears 4096, so it is read first.
-            var packNoOk = _isStatus(4096);
-            if (UpGradeModel.Param.UpdateStatus == 0)
+            var packNoOk = _isStatus(UpGradeModel.UpDateStatus_Enum.FrameNo.Value);
+            if (UpGradeModel.Param.UpdateStatus == UpGradeModel.UpDateStatus_Enum.Blank.Value)
             {
                 return ErrorCode.EOK;
             }
 
-            if (_isStatus(0))
+            if (_isStatus(UpGradeModel.UpDateStatus_Enum.Blank.Value))
             {
                 return ErrorCode.EOK;
             }
 
-            if (_IsInputStatus(1024))
+            if (_IsInputStatus(UpGradeModel.UpDateStatus_Enum.BMSDateOverOk.Value))
             {
                 return ErrorCode.EBUSY;
             }
 
             // The checks run in sequence with no early return, so one poll can act on several
             // flags.
-            if (_IsInputStatus(1))
+            if (_IsInputStatus(UpGradeModel.UpDateStatus_Enum.ShakeHand.Value))
             {
-                _setStatus(1024);
+                _setStatus(UpGradeModel.UpDateStatus_Enum.BMSDateOverOk.Value);
             }
 
             // 4096 as read before the checks above, which cleared it.
@@ -560,7 +560,7 @@ namespace BmsApplication.Service.Serial
                 _setUpdating();
                 _setStatus(2);
                 _setStatus(256);
-                _setStatus(1024);
+                _setStatus(UpGradeModel.UpDateStatus_Enum.BMSDateOverOk.Value);
             }
 
             if (_IsInputStatus(2))
@@ -571,16 +571,16 @@ namespace BmsApplication.Service.Serial
                 _setUpdating();
                 _setStatus(2);
                 _setStatus(256);
-                _setStatus(1024);
+                _setStatus(UpGradeModel.UpDateStatus_Enum.BMSDateOverOk.Value);
             }
 
-            if (_IsInputStatus(512))
+            if (_IsInputStatus(UpGradeModel.UpDateStatus_Enum.AckErr.Value))
             {
                 logger.Info("UpGradeModel.Command.Error");
-                _clearStatus(512);
+                _clearStatus(UpGradeModel.UpDateStatus_Enum.AckErr.Value);
                 _setStatus(2);
                 _setStatus(256);
-                _setStatus(4096);
+                _setStatus(UpGradeModel.UpDateStatus_Enum.FrameNo.Value);
                 if (UpGradeModel.Param.UpdateCount == 0)
                 {
                     UpGradeModel.Param.UpdateCount = 0;
