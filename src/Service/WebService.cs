@@ -256,7 +256,7 @@ namespace BmsApplication.Service
         /// <param name="result"></param>
         public void BroadCastMsg(string result)
         {
-            if (true == MonitorConfig.webTxLogEnable)
+            if (MonitorConfig.webTxLogEnable)
             {
                 logger.Info("BroadCast data to web: ");
             }
@@ -265,7 +265,7 @@ namespace BmsApplication.Service
 
         public void SentWebSocketMsg(string result)
         {
-            if (true == MonitorConfig.webTxLogEnable)
+            if (MonitorConfig.webTxLogEnable)
             {
                 logger.Info("\nSent data to web: ");
             }
@@ -307,7 +307,7 @@ namespace BmsApplication.Service
             }
 
             RootObject ro = JsonConvert.DeserializeObject<RootObject>(data);
-            if (true == MonitorConfig.webRxLogEnable)
+            if (MonitorConfig.webRxLogEnable)
             {
                 logger.Info(
                     " 0x" +
@@ -688,7 +688,7 @@ namespace BmsApplication.Service
             logger.Info("--------------------------------------------------------------------------------");
             logger.Info((DateTime.UtcNow.ToFileTimeUtc() - webRecInterval) / 1000);
             webRecInterval = DateTime.UtcNow.ToFileTimeUtc();
-            if (true == MonitorConfig.webRxLogEnable)
+            if (MonitorConfig.webRxLogEnable)
             {
                 logger.Info("Receive data from web: ");
             }
@@ -895,7 +895,7 @@ namespace BmsApplication.Service
             
             if (ret != string.Empty)
             {
-                if (true == MonitorConfig.webTxLogEnable)
+                if (MonitorConfig.webTxLogEnable)
                 {
                     logger.Info("Sent data to web: \t" + ret);
                 }
