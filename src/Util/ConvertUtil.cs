@@ -637,10 +637,10 @@ namespace BmsApplication.Util
         {
             // '1', 'A' (0x31, 0x41) gives 0x1A.
             String text = Ascii_2_String(new byte[] { high, low });
-            byte temp1 = Convert.ToByte(text[0].ToString(), 16);
-            byte temp2 = Convert.ToByte(text[1].ToString(), 16);
+            byte highNibble = Convert.ToByte(text[0].ToString(), 16);
+            byte lowNibble = Convert.ToByte(text[1].ToString(), 16);
 
-            return Hex4Combine(temp1, temp2);
+            return Hex4Combine(highNibble, lowNibble);
         }
 
 
