@@ -153,7 +153,7 @@ namespace BmsApplication.Service.CAN.PCAN
         /// <summary>
         /// PCAN-USB adapter
         /// </summary>
-        PCAN_USB = 0x01
+        PCAN_USB = 0x05
     }
 
     /// <summary>
