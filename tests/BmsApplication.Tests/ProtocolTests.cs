@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using BmsApplication.Model;
 using BmsApplication.Service;
 using Newtonsoft.Json.Linq;
@@ -38,6 +39,7 @@ namespace BmsApplication.Tests
             {
                 Dev.Close();
                 SerialService.GetInstance().CloseSerialPort();
+                for (int i = 0; i < 50 && SerialService.GetInstance().IsOpen(); i++) Thread.Sleep(20);
             }
         }
 

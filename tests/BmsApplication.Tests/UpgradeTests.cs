@@ -34,7 +34,8 @@ namespace BmsApplication.Tests
         {
             BmsUpGrade.GetInstance().SendReadFile?.Abort(); // a transfer left unfinished would reopen the port
             BmsUpGrade.status = BmsUpGrade.command.Run; // a protocol 1 upgrade left unfinished would take every reply
-            SerialService.GetInstance().CloseSerialPort();
+            if (SerialService.GetInstance().IsOpen()) SerialService.GetInstance().CloseSerialPort();
+            for (int i = 0; i < 50 && SerialService.GetInstance().IsOpen(); i++) Thread.Sleep(20);
         }
 
         /// <summary>What the program's web task does with a page message: OnMessage, then WebSocketProcess.</summary>
@@ -219,6 +220,7 @@ namespace BmsApplication.Tests
             Assert.NotNull(TestHost.Next(m => m.Contains("SerialOpen")));
             TestHost.Send("{\"Protocol\":\"closeSerialPort\",\"commandInfo\":{\"portName\":\"" + HostEnd + "\"}}");
             Assert.NotNull(TestHost.Next(m => m.Contains("SerialClose")));
+            for (int i = 0; i < 50 && SerialService.GetInstance().IsOpen(); i++) Thread.Sleep(20);
             using (var dev = new SerialPort(DevEnd, 9600) { ReadTimeout = 2000 })
             {
                 dev.Open();
